@@ -128,7 +128,7 @@ namespace SybeTor.SCCClient
           writer.WriteLine(repositoryPath);
       }
 
-      file.Attributes = FileAttributes.ReadOnly | FileAttributes.Hidden;
+      File.SetAttributes(localPath, FileAttributes.ReadOnly | FileAttributes.Hidden);
     }
     
     /// <summary>
@@ -186,9 +186,9 @@ namespace SybeTor.SCCClient
       {
         if((repositoryPath != null) && (repositoryPath.Length > 0))
           return repositoryPath;
-        // A name containing ':' marks a drive root, which ends the climb up to ancestors with an
-        // empty result.
-        if((folder == null) || (folder.Name.IndexOf(":") != -1))
+        // A folder without a parent is a root (a drive or "/"), which ends the climb up to
+        // ancestors with an empty result.
+        if((folder == null) || (folder.Parent == null))
           return "";
         
         Descriptor parent = GetInstance(folder.Parent);
@@ -251,10 +251,10 @@ namespace SybeTor.SCCClient
         // A root mapping stops inheritance, so the root's own flag is returned.
         if(isCloaked || (repositoryPath == "/"))
           return isCloaked;
-        if ((folder == null) || (folder.Name.IndexOf(":") != -1))
+        if ((folder == null) || (folder.Parent == null))
           return false;
         
-        // Folders inherit cloaking from the nearest ancestor, up to the drive root.
+        // Folders inherit cloaking from the nearest ancestor, up to the root.
         Descriptor parent = GetInstance(folder.Parent);
         
         return parent.IsCloaked;

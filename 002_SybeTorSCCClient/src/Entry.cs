@@ -228,7 +228,7 @@ namespace SybeTor.SCCClient
       
       // Builds the candidate file path from this folder's mapping and the entry name, then
       // normalises it before comparing.
-      string filePath = Descriptor.NormailzePath(dirPath + entry.name);
+      string filePath = Descriptor.NormailzePath(dirPath + "/" + entry.name);
       // Entry points to a file
       if(filePath == entry.repository)
       {
@@ -867,8 +867,9 @@ namespace SybeTor.SCCClient
     /// </summary>
     public static string NormailzePath(string path)
     {
-      // Converts to the platform separator with no leading separator. For example "/a//b" becomes
-      // "a\\b" on Windows, while a lone "/" stays a single separator.
+      // Converts to the platform separator and keeps a leading separator, so an absolute path
+      // stays absolute. For example "C:/a//b" becomes "C:\\a\\b" on Windows and "/a//b" becomes
+      // "/a/b" here, while a lone "/" stays a single separator.
       if((path == null) || (path.Length == 0))
         return "";
 
@@ -882,6 +883,9 @@ namespace SybeTor.SCCClient
       bool first = true;
       string[] parts = path.Split(new char[] {'/', '\\'});
       StringBuilder result = new StringBuilder();
+
+      if((path[0] == '/') || (path[0] == '\\'))
+        result.Append(System.IO.Path.DirectorySeparatorChar);
       
       foreach(string part in parts)
       {

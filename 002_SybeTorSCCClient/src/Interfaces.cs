@@ -112,4 +112,32 @@ namespace SybeTor.SCCClient {
 
   #endregion
 
+  #region ICommandProcessor
+
+  /// <summary>
+  /// The commands an IDE's source-control bridge runs; keep this Guid stable for COM callers.
+  /// </summary>
+  [System.Runtime.InteropServices.Guid("0F3C51E2-6A0B-4C57-9A5E-2F8B7C1D4E90")]
+  public interface ICommandProcessor {
+
+    IRepositoryServiceProvider Service { get; }
+
+    void Login(IUser user, int timeout);
+    void Logout();
+
+    IListIterator Add(IEntry entry, CommandOptions options, string comments, localhost.FileType type);
+    IListIterator Delete(IEntry entry, CommandOptions options, bool permanently);
+    IListIterator Get(IEntry entry, CommandOptions options);
+    IListIterator CheckIn(IEntry entry, CommandOptions options, string comments);
+    IListIterator CheckOut(IEntry entry, CommandOptions options, string comments);
+    IListIterator UndoCheckOut(IEntry entry, CommandOptions options);
+    IListIterator List(IEntry entry, bool recursive, bool history);
+
+    bool IsControlled(IEntry entry);
+    bool IsDifferent(string path, string localpath);
+
+  }
+
+  #endregion
+
 }

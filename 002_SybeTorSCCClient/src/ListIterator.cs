@@ -7,10 +7,8 @@ using System.Web.Services.Protocols;
 using System.Xml.Serialization;
 
 using Microsoft.Web.Services2;
-using Microsoft.Web.Services2.Messaging;
 
 using SybeTor.SCCClient.localhost;
-using SybeTor.SCCClient.VSSConstants;
 
 namespace SybeTor.SCCClient
 {

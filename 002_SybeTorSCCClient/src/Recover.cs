@@ -34,25 +34,29 @@ namespace SybeTor.SCCClient
       }
     }
     /// <summary>
-    /// Retrieves a Recover (non-destructive Undelete) of an entry from a repository.
+    /// Recovers (non-destructive Undelete) an entry in a repository, then retrieves it as Get
+    /// does.
     /// </summary>
-    /// <param name="path">
-    /// Path of the entry to retrieve. It identifies the entry
-    /// within the repository.
+    /// <param name="entry">
+    /// Repository entry to process.
     /// </param>
-    /// <param name="version">
-    /// Version of the entry to retrieve. It is ignored for this command.
+    /// <param name="options">
+    /// Options controlling various aspects of this operation.
     /// </param>
-    /// <param name="ticks">
-    /// Returns a time stamp of the retrieved version.
+    /// <param name="args">
+    /// Any additional arguments.
     /// </param>
-    protected override Stream GetStream(string path, string version, out long ticks)
+    public override bool ProcessEntry(Entry entry, CommandOptions options, params object[] args)
     {
       // The entry is undeleted on the server before its latest content is fetched, so a failure in
-      // Recover stops the download.
-      service.Recover(path);
+      // Recover stops the download. A project, or a file whose local copy is still up to date, is
+      // recovered too, though Get writes nothing for it.
+      service.Recover(entry.Path);
+      entry.isDeleted = false;
 
-      return service.Get(path, out ticks);
+      base.ProcessEntry(entry, options, args);
+
+      return true;
     }
 
     /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Xml.Serialization;
 using System.Windows.Forms;
 using System.Diagnostics;
@@ -45,6 +46,23 @@ namespace SybeTor.SCCClient
     /// Gets or sets the source control URL.
     /// </summary>
     string EndpointUrl { get; set; }
+  }
+
+  /// <summary>
+  /// Connection options.
+  /// </summary>
+  [ComVisible(false)]
+  public struct ConnectionStruct
+  {
+    public string DefaultUser;
+    public string DefaultDatabase;
+    public string DefaultServiceURL;
+    public string EndpointURL;
+
+    /// <summary>
+    /// Service timeout in milliseconds.
+    /// </summary>
+    public int Timeout;
   }
 
   /// <summary>
@@ -187,6 +205,58 @@ namespace SybeTor.SCCClient
   [ComVisible(false)]
   public delegate bool ProcessEntryCallback(
     Entry entry, CommandOptions options, params object[] args);
+
+  /// <summary>
+  /// Options of a command; Recursive and DelLocalCopies keep their bits, since code tests them by
+  /// number.
+  /// </summary>
+  [Flags]
+  [ComVisible(false)]
+  public enum CommandOptions
+  {
+    None = 0,
+    Recursive = 1,
+    MarkReadOnly = 2,
+    SetCurrentTime = 4,
+    DelLocalCopies = 8,
+    OverwriteCheckedOutFiles = 16,
+    KeepCheckedOut = 32,
+    NotUpdateTimestamps = 64,
+    Quiet = 128
+  }
+
+  /// <summary>
+  /// How a file is opened for viewing.
+  /// </summary>
+  [ComVisible(false)]
+  public enum ExternalFileViewer
+  {
+    /// <summary>
+    /// The program the system associates with the file.
+    /// </summary>
+    Associated = 0,
+
+    /// <summary>
+    /// The program named by LocalFilesStruct.ExternalFileViewer.
+    /// </summary>
+    External = 1
+  }
+
+  /// <summary>
+  /// Called with null entries and the total first, then with each fetched package; false stops the
+  /// fetch.
+  /// </summary>
+  [ComVisible(false)]
+  public delegate bool FetchedEntryEventHandler(Command command, IEntry[] entries, int total);
+
+  [ComVisible(false)]
+  public delegate void CommandQueueEventHandler(object sender, CommandQueueEventArgs e);
+
+  /// <summary>
+  /// Command.Execute of one entry, to run it asynchronously.
+  /// </summary>
+  [ComVisible(false)]
+  public delegate ArrayList CommandExecuteCallback(Entry entry, CommandOptions options, object[] args);
 
   // delegate to Invalidate() for view
   internal delegate void InvalidateDelegate();

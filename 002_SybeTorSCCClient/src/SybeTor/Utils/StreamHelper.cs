@@ -29,7 +29,7 @@ namespace SybeTor.Utils
 		}
 
 		/// <summary>
-		/// Reads both streams in 4096-byte chunks. Returns true only when both end together with
+		/// Reads both streams in 4096-byte chunks. Returns false only when both end together with
 		/// every byte equal.
 		/// </summary>
 		public static bool IsDifferent(Stream stream1, Stream stream2)
@@ -44,13 +44,13 @@ namespace SybeTor.Utils
 				bytes1 = stream1.Read(buffer1, 0, BUFFER_SIZE);
 				bytes2 = stream2.Read(buffer2, 0, BUFFER_SIZE);
 
-				if (bytes1 != bytes2) return false;
+				if (bytes1 != bytes2) return true;
 				if (bytes1 == 0) break;
 				for (int i = 0; i < bytes1; i++)
-					if (buffer1[i] != buffer2[i]) return false;
+					if (buffer1[i] != buffer2[i]) return true;
 			}
 
-			return true;
+			return false;
 		}
 		#endregion
 	}
