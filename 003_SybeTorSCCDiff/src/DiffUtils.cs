@@ -63,7 +63,9 @@ namespace SybeTor.SCCDiff
 				printer.PrintFooter();
 			}
 			
-			ProcessStartInfo info = new ProcessStartInfo(tempFile[0]);
+			// The system's handler opens the page: the shell on Windows, xdg-open elsewhere.
+			ProcessStartInfo info = Environment.OSVersion.Platform == PlatformID.Unix ?
+				new ProcessStartInfo("xdg-open", "\"" + tempFile[0] + "\"") : new ProcessStartInfo(tempFile[0]);
 			info.UseShellExecute = true;
 			info.Verb = "open";
 

@@ -169,5 +169,165 @@ namespace SybeTor.Tests
       Assert.Equal("b.txt v1\n", File.ReadAllText(b));
       Assert.False(undone.IsCheckedout);
     }
-  }
+  
+    [Fact]
+    public void DeleteRecoverAndDestroy()
+    {
+      User user = Bridge.User();
+      CommandProcessor processor = Bridge.Login(user);
+      string project = AddProject(processor, user, "a.txt");
+      string a = Path.Combine(user.WorkingFolder, project.Substring(1), "a.txt");
+      Entry file = Entry.GetInstance(user.WorkingFolder, project + "/a.txt");
+
+      All(processor.Delete(file, CommandOptions.DelLocalCopies, false));
+      Assert.False(File.Exists(a));
+      Assert.False(processor.IsControlled(file));
+
+      ArrayList recovered = new Recover(Service(processor)).Execute(file, CommandOptions.None);
+      Assert.False(((Entry)recovered[0]).IsDeleted);
+      Assert.Equal("a.txt v1\n", File.ReadAllText(a));
+      Assert.True(processor.IsControlled(file));
+
+      All(processor.Delete(file, CommandOptions.None, false));
+      All(processor.Delete(file, CommandOptions.None, true));
+      Entry[] left = All(processor.List(Entry.GetInstance(user.WorkingFolder, project), true, false));
+      Assert.Equal(new[] { project }, left.Select(e => e.Path));
+    }
+
+    [Fact]
+    public void HistoryOfAFileAndOfAProjectWholeAndBetweenTwoDates()
+    {
+      User user = Bridge.User();
+      CommandProcessor processor = Bridge.Login(user);
+      string project = AddProject(processor, user, "a.txt");
+      Entry file = Entry.GetInstance(user.WorkingFolder, project + "/a.txt");
+      All(processor.CheckOut(file, CommandOptions.None, ""));
+      File.WriteAllText(file.LocalPath, "a.txt v2\n");
+      All(processor.CheckIn(file, CommandOptions.None, "second"));
+
+      Entry[] history = All(processor.List(file, false, true));
+      Assert.Equal(new[] { "2", "1" }, history.Select(e => e.Version));
+      Assert.Equal(new[] { "second", "added" }, history.Select(e => e.Comment));
+      Assert.All(history, e => Assert.Equal("alice", e.Username));
+
+      Entry[] projectHistory = All(processor.List(Entry.GetInstance(user.WorkingFolder, project), true, true));
+      Assert.Contains(projectHistory, e => !e.IsFile && e.Action == "Added a.txt");
+      Assert.Equal(2, projectHistory.Count(e => e.Path == project + "/a.txt"));
+
+      long second = history[0].ServerTimestamp;
+      ArrayList between = new History(Service(processor)).Execute(file, CommandOptions.None, second, -1L);
+      Assert.Equal(new[] { "2" }, between.Cast<Entry>().Select(e => e.Version));
+      between = new History(Service(processor)).Execute(file, CommandOptions.None, -1L, second - 1);
+      Assert.Equal(new[] { "1" }, between.Cast<Entry>().Select(e => e.Version));
+    }
+
+    [Fact]
+    public void LabelAndGetTheLabeledOrANumberedVersion()
+    {
+      User user = Bridge.User();
+      CommandProcessor processor = Bridge.Login(user);
+      string project = AddProject(processor, user, "a.txt");
+      Entry file = Entry.GetInstance(user.WorkingFolder, project + "/a.txt");
+      new SybeTor.SCCClient.Label(Service(processor)).Execute(Entry.GetInstance(user.WorkingFolder, project), CommandOptions.None, "release");
+      All(processor.CheckOut(file, CommandOptions.None, ""));
+      File.WriteAllText(file.LocalPath, "a.txt v2\n");
+      All(processor.CheckIn(file, CommandOptions.None, "second"));
+
+      new GetLabel(Service(processor)).Execute(Entry.GetInstance(user.WorkingFolder, project), CommandOptions.Recursive, "release");
+      Assert.Equal("a.txt v1\n", File.ReadAllText(file.LocalPath));
+      new GetVersion(Service(processor)).Execute(Entry.GetInstance(user.WorkingFolder, project + "/a.txt"), CommandOptions.None, "2");
+      Assert.Equal("a.txt v2\n", File.ReadAllText(file.LocalPath));
+      Assert.Empty(new GetLabel(Service(processor)).Execute(file, CommandOptions.None, "nothing"));
+    }
+
+    [Fact]
+    public void MoveShareAndBranch()
+    {
+      User user = Bridge.User();
+      CommandProcessor processor = Bridge.Login(user);
+      string project = AddProject(processor, user, "moved.txt", "shared.txt");
+      string other = AddProject(processor, user);
+      ServiceProvider service = Service(processor);
+
+      new Move(service).Execute(Entry.GetInstance(user.WorkingFolder, project + "/moved.txt"), CommandOptions.None, other);
+      new Share(service).Execute(Entry.GetInstance(user.WorkingFolder, project + "/shared.txt"), CommandOptions.None, other);
+      Entry[] listed = All(processor.List(Entry.GetInstance(user.WorkingFolder, other), true, false));
+      Assert.Equal(new[] { other, other + "/moved.txt", other + "/shared.txt" }, listed.Select(e => e.Path).OrderBy(p => p));
+      Assert.True(Find(listed, other + "/shared.txt").IsShared);
+      Assert.False(service.IsControlled(project + "/moved.txt"));
+
+      new Branch(service).Execute(Entry.GetInstance(user.WorkingFolder, other + "/shared.txt"), CommandOptions.None, "own line");
+      Entry branched = All(processor.List(Entry.GetInstance(user.WorkingFolder, other + "/shared.txt"), false, true))[0];
+      Assert.Equal("own line", branched.Comment);
+      Assert.False(((Entry)new SybeTor.SCCClient.List(service).Execute(Entry.GetInstance(user.WorkingFolder, project + "/shared.txt"), CommandOptions.None)[0]).IsShared);
+    }
+
+    [Fact]
+    public void PinAVersionThenUnpin()
+    {
+      User user = Bridge.User();
+      CommandProcessor processor = Bridge.Login(user);
+      string project = AddProject(processor, user, "a.txt");
+      Entry file = Entry.GetInstance(user.WorkingFolder, project + "/a.txt");
+      All(processor.CheckOut(file, CommandOptions.None, ""));
+      File.WriteAllText(file.LocalPath, "a.txt v2\n");
+      All(processor.CheckIn(file, CommandOptions.None, "second"));
+      ServiceProvider service = Service(processor);
+
+      Entry pinned = (Entry)new Pin(service).Execute(Entry.GetInstance(user.WorkingFolder, project + "/a.txt"), CommandOptions.None, "1")[0];
+      Assert.True(pinned.IsPinned);
+      Assert.Equal("a.txt v1\n", File.ReadAllText(file.LocalPath));
+      SoapException refused = Assert.ThrowsAny<SoapException>(() => All(processor.CheckOut(Entry.GetInstance(user.WorkingFolder, project + "/a.txt"), CommandOptions.None, "")));
+      Assert.Contains("pinned", refused.Message);
+
+      Entry unpinned = (Entry)new Unpin(service).Execute(Entry.GetInstance(user.WorkingFolder, project + "/a.txt"), CommandOptions.None)[0];
+      Assert.False(unpinned.IsPinned);
+      All(processor.Get(Entry.GetInstance(user.WorkingFolder, project + "/a.txt"), CommandOptions.None));
+      Assert.Equal("a.txt v2\n", File.ReadAllText(file.LocalPath));
+    }
+
+    [Fact]
+    public void IsControlledAndIsDifferent()
+    {
+      User user = Bridge.User();
+      CommandProcessor processor = Bridge.Login(user);
+      string project = AddProject(processor, user, "a.txt", "b.txt");
+      string a = Path.Combine(user.WorkingFolder, project.Substring(1), "a.txt");
+      Bridge.Write(Path.GetDirectoryName(a), "local.txt", "not added\n");
+
+      Assert.True(processor.IsControlled(Entry.GetInstance(user.WorkingFolder, project + "/a.txt")));
+      Assert.False(processor.IsControlled(Entry.GetInstance(user.WorkingFolder, project + "/local.txt")));
+
+      Assert.False(processor.IsDifferent(project + "/a.txt", a));
+      File.SetLastWriteTime(a, DateTime.Now);
+      Assert.False(processor.IsDifferent(project + "/a.txt", a));
+      File.WriteAllText(a, "edited\n");
+      Assert.True(processor.IsDifferent(project + "/a.txt", a));
+      Assert.Throws<FileNotFoundException>(() => processor.IsDifferent(project + "/c.txt", Path.Combine(Path.GetDirectoryName(a), "c.txt")));
+    }
+
+    [Fact]
+    public void SignInThroughNetworkLoginWhenTheServiceAsksForIt()
+    {
+      string url = Bridge.Start("--user alice:secret --basic web:door");
+      string typed = null;
+      System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
+      timer.Tick += delegate
+      {
+        Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Name == "NetworkLogin");
+        if (dialog == null) return;
+        dialog.Controls["textBoxUserName"].Text = typed;
+        dialog.Controls["textBoxPassword"].Text = "door";
+        dialog.DialogResult = typed == null ? DialogResult.Cancel : DialogResult.OK;
+      };
+      timer.Start();
+
+      Assert.Throws<WebException>(() => Bridge.Login(Bridge.User("alice", "secret", url)));
+      typed = "web";
+      CommandProcessor processor = Bridge.Login(Bridge.User("alice", "secret", url));
+      timer.Stop();
+      Assert.True(processor.Service.IsConnected);
+      Assert.True(processor.IsControlled(Entry.GetInstance(processor.Service.Client.WorkingFolder, "/")));
+    }
+}
 }

@@ -1,0 +1,53 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using SybeTor.SCCDiff;
+using Xunit;
+
+namespace SybeTor.Tests
+{
+  public class DiffTests
+  {
+    /// <summary>
+    /// Puts an xdg-open on the PATH that copies the page it is given, and the pages its frames
+    /// name, into a folder; returns that folder.
+    /// </summary>
+    public static string CatchOpenedPages()
+    {
+      string bin = Bridge.Folder("bin"), opened = Bridge.Folder("opened");
+      string script = Path.Combine(bin, "xdg-open");
+      File.WriteAllText(script, "#!/bin/sh\ncp \"$1\" " + opened + "/\nfor f in $(grep -o 'src=\"[^\"]*\"' \"$1\" | cut -d'\"' -f2); do cp \"$f\" " + opened + "/; done\n");
+      System.Diagnostics.Process.Start("chmod", "+x " + script).WaitForExit();
+      Environment.SetEnvironmentVariable("PATH", bin + ":" + Environment.GetEnvironmentVariable("PATH"));
+      return opened;
+    }
+
+    public static string[] WaitForPages(string opened, int count)
+    {
+      for (int i = 0; i < 100 && Directory.GetFiles(opened).Length < count; i++) Thread.Sleep(100);
+      return Directory.GetFiles(opened).Select(File.ReadAllText).ToArray();
+    }
+
+    [Fact]
+    public void VisualDiffWritesBothPanesMarkedAndOpensTheFrameset()
+    {
+      string opened = CatchOpenedPages(), folder = Bridge.Folder("diff");
+      string first = Bridge.Write(folder, "first.txt", "a\nb\nc\nd\ne\n");
+      string second = Bridge.Write(folder, "second.txt", "a\nB\nc\ne\nf\n");
+
+      Assert.False(new DiffUtils().VisualDiffToHtml(first, second));
+
+      string[] pages = WaitForPages(opened, 3);
+      string frameset = pages.Single(p => p.Contains("<frameset"));
+      string left = pages.Single(p => p.Contains("<b>" + first + "</b>"));
+      string right = pages.Single(p => p.Contains("<b>" + second + "</b>"));
+      Assert.Equal(2, frameset.Split(new[] { "<frame " }, StringSplitOptions.None).Length - 1);
+      Assert.Contains("<span class='changed' title='Changed'>b</span>", left);
+      Assert.Contains("<span class='deleted' title='Deleted'>d</span>", left);
+      Assert.Contains("<span class='changed' title='Changed'>B</span>", right);
+      Assert.Contains("<span class='inserted' title='Inserted'>f</span>", right);
+      Assert.Contains("<span class='number'>1</span> a", right);
+    }
+  }
+}
