@@ -3039,20 +3039,20 @@ namespace SybeTor.RepositoryExplorer
       // Execute list command:
 
       FilterOptions filter = 
-        FilterOptions.FilterFiles | 
-        FilterOptions.FilterFolders | 
-        FilterOptions.FilterModified |
-        FilterOptions.FilterUnmodified;
+        FilterOptions.FILE | 
+        FilterOptions.FOLDER | 
+        FilterOptions.BINARY |
+        FilterOptions.SHARED;
 
       if (miShowCheckedOut.Checked)
-        filter |= FilterOptions.FilterCheckedOut;
+        filter |= FilterOptions.CHECKED;
 
       if (miShowRemoved.Checked)
-        filter |= FilterOptions.FilterDeleted;
+        filter |= FilterOptions.DELETED;
 
       // Pinned items come back from the server only when this filter flag is set.
       if (config.MainForm.RecognizePinnedItems)
-        filter |= FilterOptions.FilterOtherReasons;
+        filter |= FilterOptions.PINNED;
 
       commands.Add(new QCommand(cmdList, folder, filter));
     }
@@ -3095,17 +3095,17 @@ namespace SybeTor.RepositoryExplorer
       QCommand command = new QCommand(cmdGet, entries);
 
       if (dialog.UseReadOnly)
-        command.options |= CommandOptions.Readonly;
+        command.options |= CommandOptions.MarkReadOnly;
 
       if (dialog.UseCurrentTime)
-        command.options |= CommandOptions.CurrentTime;
+        command.options |= CommandOptions.SetCurrentTime;
 
       if (dialog.Recursive)
         command.options |= CommandOptions.Recursive;
 
-      // Force lets a get overwrite files that are checked out locally, when settings allow it.
+      // OverwriteCheckedOutFiles lets a get overwrite files that are checked out locally, when settings allow it.
       if (config.SourceControl.OverwriteCheckedoutFiles)
-        command.options |= CommandOptions.Force;
+        command.options |= CommandOptions.OverwriteCheckedOutFiles;
 
       commands.Add(command);
     }
@@ -3186,16 +3186,16 @@ namespace SybeTor.RepositoryExplorer
       QCommand command = new QCommand(cmdAdd, entries, dialog.Comments);
 
       if (dialog.UseReadOnly)
-        command.options |= CommandOptions.Readonly;
+        command.options |= CommandOptions.MarkReadOnly;
     
       if (dialog.UseCurrentTime)
-        command.options |= CommandOptions.CurrentTime;
+        command.options |= CommandOptions.SetCurrentTime;
 
       if (dialog.Recursive)
         command.options |= CommandOptions.Recursive;
 
       if (config.LocalFiles.DeleteLocalCopies)
-        command.options |= CommandOptions.RemoveLocal;
+        command.options |= CommandOptions.DelLocalCopies;
 
       commands.Add(command);
     }
@@ -3230,17 +3230,17 @@ namespace SybeTor.RepositoryExplorer
       QCommand command = new QCommand(cmdCheckIn, entries, dialog.Comments);
 
       if (dialog.UseReadOnly)
-        command.options |= CommandOptions.Readonly;
+        command.options |= CommandOptions.MarkReadOnly;
 
       if (dialog.UseCurrentTime)
-        command.options |= CommandOptions.CurrentTime;
+        command.options |= CommandOptions.SetCurrentTime;
 
       if (dialog.Recursive)
         command.options |= CommandOptions.Recursive;
 
       // Local copies are removed only when files are not re-checked out afterwards.
       if (!config.SourceControl.KeepCheckedOut && config.LocalFiles.DeleteLocalCopies)
-        command.options |= CommandOptions.RemoveLocal;
+        command.options |= CommandOptions.DelLocalCopies;
 
       commands.Add(command);
 
@@ -3253,10 +3253,10 @@ namespace SybeTor.RepositoryExplorer
         command = new QCommand(cmdCheckOut, entries);
 
         if (dialog.UseReadOnly)
-          command.options |= CommandOptions.Readonly;
+          command.options |= CommandOptions.MarkReadOnly;
 
         if (dialog.UseCurrentTime)
-          command.options |= CommandOptions.CurrentTime;
+          command.options |= CommandOptions.SetCurrentTime;
 
         if (dialog.Recursive)
           command.options |= CommandOptions.Recursive;
@@ -3293,10 +3293,10 @@ namespace SybeTor.RepositoryExplorer
       QCommand command = new QCommand(cmdCheckOut, entries, dialog.Comments);
 
       if (dialog.UseReadOnly)
-        command.options |= CommandOptions.Readonly;
+        command.options |= CommandOptions.MarkReadOnly;
 
       if (dialog.UseCurrentTime)
-        command.options |= CommandOptions.CurrentTime;
+        command.options |= CommandOptions.SetCurrentTime;
 
       if (dialog.Recursive)
         command.options |= CommandOptions.Recursive;
@@ -3327,16 +3327,16 @@ namespace SybeTor.RepositoryExplorer
       QCommand command = new QCommand(cmdUndoCheckOut, entries);
 
       if (config.LocalFiles.UseReadOnly)
-        command.options |= CommandOptions.Readonly;
+        command.options |= CommandOptions.MarkReadOnly;
 
       if (config.LocalFiles.SetCurrentTime)
-        command.options |= CommandOptions.CurrentTime;
+        command.options |= CommandOptions.SetCurrentTime;
 
       // Undo always recurses, whatever the settings.
       command.options |= CommandOptions.Recursive;
 
       if (config.LocalFiles.DeleteLocalCopies)
-        command.options |= CommandOptions.RemoveLocal;
+        command.options |= CommandOptions.DelLocalCopies;
 
       commands.Add(command);
     }
@@ -3371,7 +3371,7 @@ namespace SybeTor.RepositoryExplorer
       QCommand command = new QCommand(dialog.Permanently ? cmdDestroy : cmdDelete, entries);
 
       if (dialog.DeleteLocally)
-        command.options |= CommandOptions.RemoveLocal;
+        command.options |= CommandOptions.DelLocalCopies;
 
       commands.Add(command);
     }
@@ -3425,10 +3425,10 @@ namespace SybeTor.RepositoryExplorer
       QCommand command = new QCommand(cmdRecover, entries);
 
       if (config.LocalFiles.UseReadOnly)
-        command.options |= CommandOptions.Readonly;
+        command.options |= CommandOptions.MarkReadOnly;
 
       if (config.LocalFiles.SetCurrentTime)
-        command.options |= CommandOptions.CurrentTime;
+        command.options |= CommandOptions.SetCurrentTime;
 
       commands.Add(command);
     }
@@ -3529,16 +3529,16 @@ namespace SybeTor.RepositoryExplorer
       QCommand command = new QCommand(cmdGetLabel, entries, dialog.LabelName);
 
       if (dialog.UseReadOnly)
-        command.options |= CommandOptions.Readonly;
+        command.options |= CommandOptions.MarkReadOnly;
 
       if (dialog.UseCurrentTime)
-        command.options |= CommandOptions.CurrentTime;
+        command.options |= CommandOptions.SetCurrentTime;
 
       // Labeled gets always recurse.
       command.options |= CommandOptions.Recursive;
 
       if (config.SourceControl.OverwriteCheckedoutFiles)
-        command.options |= CommandOptions.Force;
+        command.options |= CommandOptions.OverwriteCheckedOutFiles;
 
       commands.Add(command);
     }
@@ -3569,13 +3569,13 @@ namespace SybeTor.RepositoryExplorer
             QCommand command = new QCommand(cmdDelete, entry);
 
             if (config.LocalFiles.UseReadOnly)
-              command.options |= CommandOptions.Readonly;
+              command.options |= CommandOptions.MarkReadOnly;
 
             if (config.LocalFiles.SetCurrentTime)
-              command.options |= CommandOptions.CurrentTime;
+              command.options |= CommandOptions.SetCurrentTime;
 
             if (config.LocalFiles.RemoveAfterDelete)
-              command.options |= CommandOptions.RemoveLocal;
+              command.options |= CommandOptions.DelLocalCopies;
 
             commands.Add(command);
 
@@ -3587,10 +3587,10 @@ namespace SybeTor.RepositoryExplorer
             QCommand command = new QCommand(cmdRecover, entry);
 
             if (config.LocalFiles.UseReadOnly)
-              command.options |= CommandOptions.Readonly;
+              command.options |= CommandOptions.MarkReadOnly;
 
             if (config.LocalFiles.SetCurrentTime)
-              command.options |= CommandOptions.CurrentTime;
+              command.options |= CommandOptions.SetCurrentTime;
 
             commands.Add(command);
           }
@@ -3617,13 +3617,13 @@ namespace SybeTor.RepositoryExplorer
         QCommand command = new QCommand(cmdDelete, entry);
 
         if (config.LocalFiles.RemoveAfterDelete)
-          command.options |= CommandOptions.RemoveLocal;
+          command.options |= CommandOptions.DelLocalCopies;
 
         if (config.LocalFiles.SetCurrentTime)
-          command.options |= CommandOptions.CurrentTime;
+          command.options |= CommandOptions.SetCurrentTime;
 
         if (config.LocalFiles.UseReadOnly)
-          command.options |= CommandOptions.Readonly;
+          command.options |= CommandOptions.MarkReadOnly;
 
         commands.Add(command);
         return;
@@ -3634,10 +3634,10 @@ namespace SybeTor.RepositoryExplorer
         QCommand command = new QCommand(cmdRecover, entry);
 
         if (config.LocalFiles.SetCurrentTime)
-          command.options |= CommandOptions.CurrentTime;
+          command.options |= CommandOptions.SetCurrentTime;
 
         if (config.LocalFiles.UseReadOnly)
-          command.options |= CommandOptions.Readonly;
+          command.options |= CommandOptions.MarkReadOnly;
 
         commands.Add(command);
       }
@@ -3697,7 +3697,7 @@ namespace SybeTor.RepositoryExplorer
       CommandOptions options = 0;
 
       if (config.LocalFiles.SetCurrentTime)
-        options |= CommandOptions.CurrentTime;
+        options |= CommandOptions.SetCurrentTime;
 
       cmdCheckOut.Execute(entry, options);
 
@@ -3707,15 +3707,15 @@ namespace SybeTor.RepositoryExplorer
       process.WaitForExit();
 
       if (config.LocalFiles.UseReadOnly)
-        options |= CommandOptions.Readonly;
+        options |= CommandOptions.MarkReadOnly;
 
 
-      // KeepCheckedOut adds Pin to the check-in options.
+      // KeepCheckedOut is passed on to the check-in options.
       if (config.SourceControl.KeepCheckedOut)
-        options |= CommandOptions.Pin;
+        options |= CommandOptions.KeepCheckedOut;
 
       if (config.LocalFiles.DeleteLocalCopies)
-        options |= CommandOptions.RemoveLocal;
+        options |= CommandOptions.DelLocalCopies;
 
       cmdCheckIn.Execute(entry, options);
 

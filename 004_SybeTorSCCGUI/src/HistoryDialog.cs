@@ -70,7 +70,7 @@ public partial class HistoryDialog : System.Windows.Forms.Form
     commands.OnStart += new SCCClient.CommandQueueEventHandler(CommandStartHandler);
     commands.OnFinish += new SCCClient.CommandQueueEventHandler(CommandFinishHandler);
     commands.OnError += new SCCClient.CommandQueueEventHandler(ErrorHandler);
-    commands.Add(new SCCClient.QCommand(cmdHistory, entry, startDate, endDate) { options = SCCClient.CommandOptions.ReadOnly });
+    commands.Add(new SCCClient.QCommand(cmdHistory, entry, startDate, endDate) { options = SCCClient.CommandOptions.MarkReadOnly });
   }
   #endregion
 
@@ -656,6 +656,74 @@ public partial class HistoryDialog : System.Windows.Forms.Form
         break;
     }
   }
+  /// <summary>
+  /// Gets the entry's version into the folder its Parent names, off the UI thread.
+  /// </summary>
+  private void GetEntry(SCCClient.Entry entry, bool readOnly, bool currentTime, bool recursive)
+  {
+    SCCClient.CommandOptions options = SCCClient.CommandOptions.None;
+
+    if (readOnly) options |= SCCClient.CommandOptions.MarkReadOnly;
+    if (currentTime) options |= SCCClient.CommandOptions.SetCurrentTime;
+    if (recursive) options |= SCCClient.CommandOptions.Recursive;
+
+    SCCClient.ProcessEntryCallback callback = new SCCClient.ProcessEntryCallback(cmdGetVersion.ProcessEntry);
+
+    callback.BeginInvoke(entry, options, new object[0], new AsyncCallback(EndGetVersion), callback);
+  }
+  /// <summary>
+  /// Points the entry at a version-tagged name in the temp folder, as DiffFiles does, for its
+  /// version to be got there.
+  /// </summary>
+  private void ToTempFile(SCCClient.Entry entry)
+  {
+    string name = System.IO.Path.GetFileNameWithoutExtension(entry.LocalPath);
+
+    entry.LocalPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), name + "." + entry.Version + entry.Extension);
+  }
+  private void view_Click(object sender, System.EventArgs e)
+  {
+    if (HistoryList.SelectedItems.Count != 1) return;
+
+    SCCClient.Entry entry = (SCCClient.Entry)HistoryList.SelectedItems[0].Tag;
+
+    ToTempFile(entry);
+    cmdGetVersion.ProcessEntry(entry, SCCClient.CommandOptions.MarkReadOnly);
+
+    // The viewer runs off the UI thread; the temp copy is deleted when it exits.
+    ViewFileCallback dlgt = new ViewFileCallback(ViewFile);
+
+    dlgt.BeginInvoke(SybeTor.Utils.ShellHelper.OpenInfo(entry.LocalPath), new string[] {entry.LocalPath}, new AsyncCallback(EndView), dlgt);
+  }
+  private void details_Click(object sender, System.EventArgs e)
+  {
+    if (HistoryList.SelectedItems.Count != 1) return;
+
+    SCCClient.Entry entry = (SCCClient.Entry)HistoryList.SelectedItems[0].Tag;
+    State state = new State();
+
+    // The version is got into temp first, so the properties show its local copy.
+    ToTempFile(entry);
+    state.dlgt = new SCCClient.ProcessEntryCallback(cmdGetVersion.ProcessEntry);
+    state.tag = entry;
+    state.dlgt.BeginInvoke(entry, SCCClient.CommandOptions.None, new object[0], new AsyncCallback(ShowFileProperties), state);
+  }
+  private void pin_Click(object sender, System.EventArgs e)
+  {
+    if (HistoryList.SelectedItems.Count != 1) return;
+
+    System.Windows.Forms.ListViewItem item = HistoryList.SelectedItems[0];
+    SCCClient.Entry entry = (SCCClient.Entry)item.Tag;
+    State state = new State();
+
+    modified = true;
+    // A pinned version is unpinned, any other is pinned.
+    SCCClient.Command command = entry.IsPinned ? cmdUnpin : cmdPin;
+
+    state.dlgt = new SCCClient.ProcessEntryCallback(command.ProcessEntry);
+    state.tag = item;
+    state.dlgt.BeginInvoke(entry, SCCClient.CommandOptions.None, new object[0], new AsyncCallback(EndPinUnpin), state);
+  }
   private void EndGetVersion(IAsyncResult ar)
   {
     SCCClient.ProcessEntryCallback callback = (SCCClient.ProcessEntryCallback)ar.AsyncState;
@@ -767,11 +835,7 @@ public partial class HistoryDialog : System.Windows.Forms.Form
       
       if(System.IO.File.Exists(fnRes))
       {
-        info = new ProcessStartInfo(fnRes)
-        {
-          Verb = "open",
-          UseShellExecute = true
-        };
+        info = SybeTor.Utils.ShellHelper.OpenInfo(fnRes);
 
         // These are the temp files deleted once the viewer exits. The working-folder copy is not
         // in the list, and entry1's fetched copy is added only when it came from the server.
@@ -842,8 +906,8 @@ public partial class HistoryDialog : System.Windows.Forms.Form
       SCCClient.Entry entry = (SCCClient.Entry)HistoryList.SelectedItems[0].Tag;
       SCCClient.CommandOptions options = SCCClient.CommandOptions.None;
 
-      if (dlg.UseReadOnly) options |= SCCClient.CommandOptions.ReadOnly;
-      if (dlg.UseCurrentTime) options |= SCCClient.CommandOptions.CurrentTime;
+      if (dlg.UseReadOnly) options |= SCCClient.CommandOptions.MarkReadOnly;
+      if (dlg.UseCurrentTime) options |= SCCClient.CommandOptions.SetCurrentTime;
       if (dlg.Recursive) options |= SCCClient.CommandOptions.Recursive;
       
       // The three commands make a rollback only in this order: check out, overwrite with the
@@ -941,10 +1005,8 @@ public partial class HistoryDialog : System.Windows.Forms.Form
 
       if(System.IO.File.Exists(tmp))
       {
-        ProcessStartInfo info = new ProcessStartInfo(tmp);
+        ProcessStartInfo info = SybeTor.Utils.ShellHelper.OpenInfo(tmp);
         
-        info.Verb = "open";
-        info.UseShellExecute = true;
         ViewFileCallback dlg = new ViewFileCallback(ViewFile);
         
         dlg.BeginInvoke(info, new string[]{tmp}, new AsyncCallback(EndView), dlg);

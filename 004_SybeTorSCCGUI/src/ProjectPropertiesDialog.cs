@@ -68,9 +68,9 @@ namespace SybeTor.SCCGUI
       execute.BeginInvoke(entry, CommandOptions.Quiet, 
         new object[] 
         {
-          SybeTor.SCCClient.localhost.FilterOptions.Files
-          | SybeTor.SCCClient.localhost.FilterOptions.Folders
-          | SybeTor.SCCClient.localhost.FilterOptions.Deleted
+          SybeTor.SCCClient.localhost.FilterOptions.FILE
+          | SybeTor.SCCClient.localhost.FilterOptions.FOLDER
+          | SybeTor.SCCClient.localhost.FilterOptions.DELETED
         },
         callback,
         execute);

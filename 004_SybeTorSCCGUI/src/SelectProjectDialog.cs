@@ -48,6 +48,7 @@ namespace SybeTor.SCCGUI {
     private Command cmdList;
     private Command cmdAdd;
     private bool newProject;
+    private string chosen;
 
     public SelectProjectDialog(
       string ActionName,
@@ -85,13 +86,13 @@ namespace SybeTor.SCCGUI {
       root.IsFile = false;
       root.Path = "/";
 
-      Command cmd = new QCommand(
+      QCommand cmd = new QCommand(
         cmdList,
         root,
         
-        FilterOptions.fosHistory |
-        FilterOptions.fosType |
-        FilterOptions.fosDeleted
+        FilterOptions.SHARED |
+        FilterOptions.FOLDER |
+        FilterOptions.DELETED
       );
       
       commands.Add(cmd);
@@ -616,6 +617,13 @@ namespace SybeTor.SCCGUI {
     {
       get
       {
+        // Under Mono the tree forgets its selection once the dialog has closed, so OK_Click keeps
+        // the chosen path.
+        if (chosen != null)
+        {
+          return chosen;
+        }
+
         if (Projects.SelectedNode == null)
         {
           return null;
@@ -670,13 +678,13 @@ namespace SybeTor.SCCGUI {
       }
 
       // Selecting a folder lists its contents so the tree grows lazily as the user browses.
-      Command cmd = new QCommand(
+      QCommand cmd = new QCommand(
         cmdList,
         entry,
         
-        FilterOptions.fosHistory |
-        FilterOptions.fosType |
-        FilterOptions.fosDeleted
+        FilterOptions.SHARED |
+        FilterOptions.FOLDER |
+        FilterOptions.DELETED
       );
 
       commands.Add(cmd);
@@ -703,7 +711,13 @@ namespace SybeTor.SCCGUI {
 
       // Path.Combine may join with "\", so the created path can differ from the "/"-split paths in
       // the tree.
-      entry.Path = System.IO.Path.Combine(entry.Path, tbProjectName.Text);
+      string path = System.IO.Path.Combine(entry.Path, tbProjectName.Text);
+
+      // A new entry, so the selected project's own entry, and the local folder it maps, stay as
+      // they are.
+      entry = new Entry();
+      entry.IsFile = false;
+      entry.Path = path;
 
       commands.Add(
         new QCommand(
@@ -730,6 +744,7 @@ namespace SybeTor.SCCGUI {
         return;
       }
 
+      chosen = Project;
       DialogResult = DialogResult.OK;
       Close();
     }
