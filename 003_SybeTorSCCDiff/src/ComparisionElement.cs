@@ -104,6 +104,8 @@ namespace SybeTor.SCCDiff
 
 				// Fill information about changes from index
 				int i2 = 0, j2 = 0;
+				// Without any matched pair the end is compared from the start of both files.
+				i1 = j1 = 0;
 				// Each matched pair closes a gap since the previous pair; gap sizes decide whether
 				// it is a deletion, insertion or change.
 				for (int i = 0; i < indexes.Count; i++)

@@ -910,10 +910,10 @@ public partial class HistoryDialog : System.Windows.Forms.Form
       if (dlg.UseCurrentTime) options |= SCCClient.CommandOptions.SetCurrentTime;
       if (dlg.Recursive) options |= SCCClient.CommandOptions.Recursive;
       
-      // The three commands make a rollback only in this order: check out, overwrite with the
-      // selected version, then check in with the dialog's comment.
+      // The three commands make a rollback only in this order: check out, overwrite the checked-out
+      // copy with the selected version, then check in with the dialog's comment.
       commands.Add(new SCCClient.QCommand(cmdCheckOut, entry) { options = options });
-      commands.Add(new SCCClient.QCommand(cmdGetVersion, entry, entry.Version) { options = options });
+      commands.Add(new SCCClient.QCommand(cmdGetVersion, entry, entry.Version) { options = options | SCCClient.CommandOptions.OverwriteCheckedOutFiles });
       commands.Add(new SCCClient.QCommand(cmdCheckIn, entry, dlg.Comments) { options = options });
     }
   }

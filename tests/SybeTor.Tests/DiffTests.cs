@@ -49,5 +49,17 @@ namespace SybeTor.Tests
       Assert.Contains("<span class='inserted' title='Inserted'>f</span>", right);
       Assert.Contains("<span class='number'>1</span> a", right);
     }
-  }
+  
+    [Fact]
+    public void FilesWithNoLineInCommonAreChangedThroughout()
+    {
+      string folder = Bridge.Folder("compare");
+      ComparisionElement compare = new ComparisionElement();
+
+      Assert.False(compare.Compare(Bridge.Write(folder, "1.txt", "one\ntwo\n"), Bridge.Write(folder, "2.txt", "three\n")));
+      Assert.Equal(new[] { DiffState.Changed, DiffState.Changed }, new[] { compare.BaseFile[1].State, compare.BaseFile[2].State });
+      Assert.Equal(DiffState.Changed, compare.ComparedFile[1].State);
+      Assert.True(compare.Compare(Bridge.Write(folder, "3.txt", "same\n"), Bridge.Write(folder, "4.txt", "s a m e\n")));
+    }
+}
 }

@@ -158,6 +158,53 @@ namespace SybeTor.Tests
     }
 
     [Fact]
+    public void DoHistoryViewsAndDiffsAVersionAndRollsBackToIt()
+    {
+      User user = Bridge.User();
+      CommandProcessor processor = Bridge.Login(user);
+      string project = AddProject(processor, user, "a.txt");
+      Entry file = Entry.GetInstance(user.WorkingFolder, project + "/a.txt");
+      processor.CheckOut(file, CommandOptions.None, "").MoveNext();
+      File.WriteAllText(file.LocalPath, "a.txt v2\n");
+      processor.CheckIn(file, CommandOptions.None, "second").MoveNext();
+      string opened = DiffTests.CatchOpenedPages();
+      ServiceProvider service = (ServiceProvider)processor.Service;
+      // The history diffs a version against the working copy in the configured working folder.
+      Config config = Config.Load();
+      config.LocalFiles.WorkingFolder = user.WorkingFolder;
+      config.Save();
+      Func<Entry> latest = () => (Entry)new SybeTor.SCCClient.List(service).Execute(file, CommandOptions.None)[0];
+
+      using (new Dialogs()
+        .On("HistoryPeriodDialog", f => Dialogs.Click(f, "buttonOK"))
+        .On("HistoryDialog", f =>
+        {
+          ListView list = Dialogs.Get<ListView>(f, "HistoryList");
+          if (list.Items.Count < 2) return false;
+          list.Items[1].Selected = true;
+          Dialogs.Click(f, "buttonView");
+          Dialogs.Click(f, "buttonDiff");
+          Dialogs.Click(f, "buttonRollback");
+          return true;
+        })
+        .On("CommonCommandDialog", f => { Dialogs.Set(f, "tbComments", "back to one"); Dialogs.Click(f, "buttonOK"); })
+        .On("HistoryDialog", f =>
+        {
+          if (latest().Version != "3") return false;
+          Dialogs.Click(f, "buttonClose");
+          return true;
+        }))
+        new SccGUI().DoHistory(processor.Service, file);
+
+      string[] pages = DiffTests.WaitForPages(opened, 4);
+      Assert.Contains("a.txt v1\n", pages);
+      Assert.Contains(pages, p => p.Contains("title='Changed'>a.txt v1</span>"));
+      Assert.Equal("back to one", latest().Comment);
+      processor.Get(file, CommandOptions.None).MoveNext();
+      Assert.Equal("a.txt v1\n", File.ReadAllText(file.LocalPath));
+    }
+
+    [Fact]
     public void DoPropertiesOfAFileAndOfAProjectSavingTheCloak()
     {
       User user = Bridge.User();
