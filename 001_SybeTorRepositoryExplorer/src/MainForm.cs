@@ -2835,6 +2835,9 @@ namespace SybeTor.RepositoryExplorer
 
         service = new ServiceProvider();
 
+        // The list's root is read from the settings, so it follows the user's working folder.
+        config.LocalFiles.WorkingFolder = user.WorkingFolder;
+
         // Blocks this worker thread for up to the configured timeout.
         service.Login(user, config.Connection.Timeout);
       }
@@ -2854,8 +2857,17 @@ namespace SybeTor.RepositoryExplorer
     {
       LoginCallback caller = (LoginCallback)ar.AsyncState;
       
-      // Rethrows any login failure. The commands below are created only after a successful login.
-      caller.EndInvoke (ar);
+      // Rethrows any login failure, which Login has already logged. The commands below are created
+      // only after a successful login; the failure goes no further, since an exception left on
+      // this pool thread would end the program.
+      try
+      {
+        caller.EndInvoke (ar);
+      }
+      catch(Exception)
+      {
+        return;
+      }
       
       cmdAdd = new Add(service);
       cmdBranch = new Branch(service);
@@ -2938,7 +2950,14 @@ namespace SybeTor.RepositoryExplorer
 
       // Rethrows a logout failure, which skips the reset below; the catch in Logout has already
       // done it.
-      caller.EndInvoke (ar);
+      try
+      {
+        caller.EndInvoke (ar);
+      }
+      catch(Exception)
+      {
+        return;
+      }
 
       service = null;
 
@@ -3726,7 +3745,18 @@ namespace SybeTor.RepositoryExplorer
     {
       EditCallback caller = (EditCallback)ar.AsyncState;
 
-      caller.EndInvoke (ar);
+      // A failed edit is logged; an exception left on this pool thread would end the program.
+      try
+      {
+        caller.EndInvoke (ar);
+      }
+      catch(Exception e)
+      {
+        lock (rtbMessageBox)
+        {
+          rtbMessageBox.AppendText(String.Format("[{0}] edit: {1}\n", DateTime.Now.ToString("G"), e.Message));
+        }
+      }
     }
 
     private void miEditFile_Click(object sender, System.EventArgs e)

@@ -68,8 +68,8 @@ namespace SybeTor.SCCClient
     }
 
     /// <summary>
-    /// Reads the saved settings, or the defaults when none are saved. A working folder that does
-    /// not exist yet is created and mapped to the repository root.
+    /// Reads the saved settings, or the defaults when none are saved. A working folder that is not
+    /// mapped yet is created if need be and mapped to the repository root.
     /// </summary>
     public static Config Load()
     {
@@ -84,8 +84,10 @@ namespace SybeTor.SCCClient
         }
       }
 
-      if (!Directory.Exists(config.LocalFiles.WorkingFolder))
-        Descriptor.GetInstance(config.LocalFiles.WorkingFolder).RepositoryPath = "/";
+      Descriptor root = Descriptor.GetInstance(config.LocalFiles.WorkingFolder);
+
+      if (!root.Exists)
+        root.RepositoryPath = "/";
 
       return config;
     }
