@@ -145,12 +145,12 @@ public class Repository
     Root.Records.Add(new Version { Number = 1, Date = Now(), User = "admin", Action = "Created", Comment = "" });
   }
 
-  /// <summary>A new date for each change, in whole seconds as file times keep them everywhere, never twice the same.</summary>
+  /// <summary>A new date for each change, in whole milliseconds, never twice the same.</summary>
   public DateTime Now()
   {
     DateTime now = DateTime.Now;
-    now = now.AddTicks(-(now.Ticks % TimeSpan.TicksPerSecond));
-    last = now > last ? now : last.AddSeconds(1);
+    now = now.AddTicks(-(now.Ticks % TimeSpan.TicksPerMillisecond));
+    last = now > last ? now : last.AddMilliseconds(1);
     return last;
   }
 

@@ -1,0 +1,232 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using SybeTor.RepositoryExplorer;
+using SybeTor.SCCClient;
+using SybeTor.SCCClient.localhost;
+using Xunit;
+
+namespace SybeTor.Tests
+{
+  /// <summary>
+  /// The Repository Explorer's jobs, from the program's own start, driven through its menus.
+  /// </summary>
+  public class ExplorerTests
+  {
+    static T Field<T>(Form form, string name)
+    {
+      return (T)typeof(MainForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+    }
+
+    static void Menu(Form form, string name)
+    {
+      MenuItem item = Field<MenuItem>(form, name);
+      form.BeginInvoke(new MethodInvoker(item.PerformClick));
+    }
+
+    static string Log(Form form)
+    {
+      return Field<RichTextBox>(form, "rtbMessageBox").Text;
+    }
+
+    static ListView List(Form form)
+    {
+      return Field<ListView>(form, "CurrentFolderList");
+    }
+
+    static TreeView Tree(Form form)
+    {
+      return Field<TreeView>(form, "WorkingFolderTree");
+    }
+
+    /// <summary>Whether the tree shows a project; selects it when it does.</summary>
+    static bool Open(Form form, string path)
+    {
+      TreeNode node = Tree(form).Nodes.Count == 0 ? null : Tree(form).Nodes[0];
+      foreach (string part in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+        node = node?.Nodes.Cast<TreeNode>().FirstOrDefault(n => n.Text == part);
+      if (node == null) return false;
+      if (Tree(form).SelectedNode != node) Tree(form).SelectedNode = node;
+      return true;
+    }
+
+    /// <summary>The list's rows as "name|version|status".</summary>
+    static string[] Rows(Form form)
+    {
+      return List(form).Items.Cast<ListViewItem>().Select(i => i.Text + "|" + i.SubItems[1].Text + "|" + i.SubItems[3].Text).ToArray();
+    }
+
+    /// <summary>Selects rows of the list by name, as a user does before a command.</summary>
+    static void Select(Form form, params string[] names)
+    {
+      form.ActiveControl = List(form);
+      foreach (ListViewItem item in List(form).Items) item.Selected = names.Contains(item.Text);
+    }
+
+    static bool Idle(Form form)
+    {
+      return !Log(form).Contains(": in progress...");
+    }
+
+    static string[] Start(params string[] args)
+    {
+      MainForm.Main(args);
+      return args;
+    }
+
+    static string AddProject(User user, params string[] files)
+    {
+      CommandProcessor processor = Bridge.Login(user);
+      string name = "e" + Guid.NewGuid().ToString("N").Substring(0, 8);
+      Directory.CreateDirectory(Path.Combine(user.WorkingFolder, name));
+      foreach (string file in files) Bridge.Write(Path.Combine(user.WorkingFolder, name), file, file + " v1\n");
+      IListIterator added = processor.Add((Entry)new DirectoryInfo(Path.Combine(user.WorkingFolder, name)), CommandOptions.Recursive, "added", FileType.AUTO_DETECT);
+      while (added.MoveNext()) { }
+      return "/" + name;
+    }
+
+    [Fact]
+    public void StartLoggedInOrBareLogOutAndAWrongPasswordIsLogged()
+    {
+      string folder = Bridge.Folder("explorer");
+      using (new Dialogs()
+        .On("MainForm", f =>
+        {
+          if (Tree(f).Nodes.Count == 0 || !Log(f).Contains("list of \"/\": Done")) return false;
+          Assert.Equal("Root", Tree(f).Nodes[0].Text);
+          Menu(f, "miLogout");
+          return true;
+        })
+        .On("MainForm", f =>
+        {
+          if (Tree(f).Nodes.Count != 0 || !Log(f).Contains("logout: Done")) return false;
+          Assert.True(Field<MenuItem>(f, "miLogin").Enabled);
+          f.Close();
+          return true;
+        }))
+        Start(Bridge.Url, "alice", "secret", "", folder);
+      Assert.Equal(folder, Config.Load().LocalFiles.WorkingFolder);
+
+      using (new Dialogs()
+        .On("MainForm", f =>
+        {
+          if (!Log(f).Contains("login: Invalid user name or password")) return false;
+          Assert.Equal(0, Tree(f).Nodes.Count);
+          Assert.False(Field<MenuItem>(f, "miLogout").Enabled);
+          Menu(f, "miLogin");
+          return true;
+        })
+        .On("LoginDialog", f =>
+        {
+          Dialogs.Set(f, "tbUserName", "bob");
+          Dialogs.Set(f, "tbPassword", "hunter2");
+          Dialogs.Set(f, "tbServiceURL", Bridge.Url);
+          Dialogs.Click(f, "buttonOK");
+        })
+        .On("MainForm", f =>
+        {
+          if (Tree(f).Nodes.Count == 0) return false;
+          f.Close();
+          return true;
+        }))
+        Start(Bridge.Url, "alice", "wrong");
+    }
+  
+    [Fact]
+    public void BrowseFilterSortGetCheckOutCheckInAndUndo()
+    {
+      User alice = Bridge.User(), bob = Bridge.User("bob", "hunter2");
+      string project = AddProject(alice, "b.txt", "a.cs", "c.txt");
+      Bridge.Login(bob).CheckOut(Entry.GetInstance(bob.WorkingFolder, project + "/c.txt"), CommandOptions.None, "").MoveNext();
+      string folder = Bridge.Folder("browse"), local = Path.Combine(folder, project.Substring(1));
+      Bridge.Write(local, "mine.txt", "not added\n");
+
+      using (new Dialogs()
+        .On("MainForm", f =>
+        {
+          if (!Open(f, project) || Rows(f).Length < 4) return false;
+          Assert.Equal(new[] { "a.cs|1|Missing", "b.txt|1|Missing", "c.txt|1|Checked by bob; missing", "mine.txt||Unknown file" }, Rows(f).OrderBy(r => r));
+          Menu(f, "miSortByName");
+          Menu(f, "miList");
+          Menu(f, "miShowUnknown");
+          Menu(f, "miRefresh");
+          return true;
+        })
+        .On("MainForm", f =>
+        {
+          if (Rows(f).Length != 3) return false;
+          Assert.Equal(new[] { "a.cs", "b.txt", "c.txt" }, List(f).Items.Cast<ListViewItem>().Select(i => i.Text));
+          Assert.Equal(View.List, List(f).View);
+          Menu(f, "miSelectAll");
+          return true;
+        })
+        .On("MainForm", f =>
+        {
+          Assert.Equal(3, List(f).SelectedItems.Count);
+          Menu(f, "miInvertSelection");
+          Menu(f, "miDetails");
+          return true;
+        })
+        .On("MainForm", f =>
+        {
+          Assert.Equal(0, List(f).SelectedItems.Count);
+          Select(f, "a.cs", "b.txt");
+          Menu(f, "miGetLatestVersion");
+          return true;
+        })
+        .On("GetDialog", f => Dialogs.Click(f, "buttonOK"))
+        .On("MainForm", f =>
+        {
+          if (!Rows(f).Contains("a.cs|1|") || !Idle(f)) return false;
+          Select(f, "a.cs");
+          Menu(f, "miCheckOut");
+          return true;
+        })
+        .On("CommonCommandDialog", f => Dialogs.Click(f, "buttonOK"))
+        .On("MainForm", f =>
+        {
+          if (!Rows(f).Contains("a.cs|1|Checked by alice") || !Idle(f)) return false;
+          File.WriteAllText(Path.Combine(local, "a.cs"), "a.cs v2\n");
+          Select(f, "a.cs");
+          Menu(f, "miCheckIn");
+          return true;
+        })
+        .On("CommonCommandDialog", f => { Dialogs.Set(f, "tbComments", "second"); Dialogs.Click(f, "buttonOK"); })
+        .On("MainForm", f =>
+        {
+          if (!Rows(f).Contains("a.cs|2|") || !Idle(f)) return false;
+          Select(f, "b.txt");
+          Menu(f, "miCheckOut");
+          return true;
+        })
+        .On("CommonCommandDialog", f => Dialogs.Click(f, "buttonOK"))
+        .On("MainForm", f =>
+        {
+          if (!Rows(f).Contains("b.txt|1|Checked by alice") || !Idle(f)) return false;
+          File.WriteAllText(Path.Combine(local, "b.txt"), "scratch\n");
+          Select(f, "b.txt");
+          Menu(f, "miUndoCheckOut");
+          return true;
+        })
+        .On("MainForm", f =>
+        {
+          if (!Rows(f).Contains("b.txt|1|") || !Idle(f)) return false;
+          Menu(f, "miUpOneLevel");
+          return true;
+        })
+        .On("MainForm", f =>
+        {
+          if (Tree(f).SelectedNode.Text != "Root") return false;
+          f.Close();
+          return true;
+        }))
+        Start(Bridge.Url, "alice", "secret", "", folder);
+
+      Assert.Equal("b.txt v1\n", File.ReadAllText(Path.Combine(local, "b.txt")));
+      Assert.Equal("second", ((Entry)new SybeTor.SCCClient.List((ServiceProvider)Bridge.Login(bob).Service).Execute(Entry.GetInstance(bob.WorkingFolder, project + "/a.cs"), CommandOptions.None)[0]).Comment);
+    }
+}
+}
