@@ -10,6 +10,8 @@ namespace SybeTor.RepositoryExplorer
     // delegates to update the views on the UI thread
     internal delegate void UpdateListView(ArrayList entries);
     internal delegate void UpdateTreeView(string Path, ArrayList entries);
+    // delegate to write progress into the log on the UI thread
+    private delegate void ProgressCallback(string message);
 
     /// <summary>
     /// Opens a file with the viewer that the settings choose: an external program, or the system's

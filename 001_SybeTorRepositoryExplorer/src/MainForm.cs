@@ -1617,7 +1617,7 @@ namespace SybeTor.RepositoryExplorer
             Entry entry = (Entry)fetchEntry;
 
             string message = String.Format("  {0}: {1}\n", command.Name, entry.Path);
-            rtbMessageBox.AppendText(message);
+            rtbMessageBox.Invoke(new ProgressCallback(rtbMessageBox.AppendText), new object[] {message});
           }
 
         break;
@@ -1660,6 +1660,14 @@ namespace SybeTor.RepositoryExplorer
 
     private void StartProgress(string message)
     {
+      // Controls are written on the UI thread: under Mono, a control written from another thread
+      // can wait forever on the display.
+      if (InvokeRequired)
+      {
+        Invoke(new ProgressCallback(StartProgress), new object[] {message});
+        return;
+      }
+
       // Login and Logout call this from a thread-pool thread, so log writes are serialised on the
       // text box object.
       lock (rtbMessageBox)
@@ -1674,6 +1682,12 @@ namespace SybeTor.RepositoryExplorer
 
     private void EndProgress(string result)
     {
+      if (InvokeRequired)
+      {
+        Invoke(new ProgressCallback(EndProgress), new object[] {result});
+        return;
+      }
+
       timer.Stop();
       sbStop.Style = StatusBarPanelStyle.OwnerDraw;
       Progress.Value = 0;
@@ -2295,6 +2309,12 @@ namespace SybeTor.RepositoryExplorer
 
     private void DisableAll()
     {
+      if (InvokeRequired)
+      {
+        Invoke(new MethodInvoker(DisableAll));
+        return;
+      }
+
       // Auto-refresh must stop, or the timer would queue list commands with no session.
       if (config.MainForm.AutoRefreshList)
         refreshTimer.Stop();
@@ -3752,10 +3772,8 @@ namespace SybeTor.RepositoryExplorer
       }
       catch(Exception e)
       {
-        lock (rtbMessageBox)
-        {
-          rtbMessageBox.AppendText(String.Format("[{0}] edit: {1}\n", DateTime.Now.ToString("G"), e.Message));
-        }
+        string message = String.Format("[{0}] edit: {1}\n", DateTime.Now.ToString("G"), e.Message);
+        rtbMessageBox.Invoke(new ProgressCallback(rtbMessageBox.AppendText), new object[] {message});
       }
     }
 

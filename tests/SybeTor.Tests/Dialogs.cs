@@ -21,7 +21,6 @@ namespace SybeTor.Tests
       {
         if (steps.Count == 0) return;
         var step = steps.Peek();
-        System.IO.File.AppendAllText("/tmp/dialogs.log", steps.Count + " " + step.Key + ": " + string.Join(", ", Application.OpenForms.Cast<Form>().Select(f => f.Name)) + " " + string.Join(";", Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.Find("CurrentFolderList", true)).Cast<ListView>().SelectMany(l => l.Items.Cast<ListViewItem>().Select(i => i.Text + "|" + i.SubItems[1].Text + "|" + i.SubItems[3].Text))) + " LOG " + string.Join(";", Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.Find("rtbMessageBox", true)).Select(c => c.Text.Replace("\n", "/"))) + "\n");
         Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Name == step.Key && f.Visible);
         try
         {

@@ -27,6 +27,14 @@ namespace SybeTor.Tests
       form.BeginInvoke(new MethodInvoker(item.PerformClick));
     }
 
+    /// <summary>Clicks a toolbar button.</summary>
+    static void Toolbar(Form form, string name)
+    {
+      ToolBarButton button = Field<ToolBarButton>(form, name);
+      MethodInfo click = typeof(MainForm).GetMethod("tbMain_ButtonClick", BindingFlags.NonPublic | BindingFlags.Instance);
+      form.BeginInvoke(new MethodInvoker(() => click.Invoke(form, new object[] { button.Parent, new ToolBarButtonClickEventArgs(button) })));
+    }
+
     static string Log(Form form)
     {
       return Field<RichTextBox>(form, "rtbMessageBox").Text;
@@ -66,9 +74,10 @@ namespace SybeTor.Tests
       foreach (ListViewItem item in List(form).Items) item.Selected = names.Contains(item.Text);
     }
 
+    /// <summary>No command runs: the stop panel is idle (reading the log while a command writes to it is not safe).</summary>
     static bool Idle(Form form)
     {
-      return !Log(form).Contains(": in progress...");
+      return Field<StatusBarPanel>(form, "sbStop").Style != StatusBarPanelStyle.Text;
     }
 
     static string[] Start(params string[] args)
@@ -227,6 +236,82 @@ namespace SybeTor.Tests
 
       Assert.Equal("b.txt v1\n", File.ReadAllText(Path.Combine(local, "b.txt")));
       Assert.Equal("second", ((Entry)new SybeTor.SCCClient.List((ServiceProvider)Bridge.Login(bob).Service).Execute(Entry.GetInstance(bob.WorkingFolder, project + "/a.cs"), CommandOptions.None)[0]).Comment);
+    }
+
+    [Fact]
+    public void AddANewFileAndAProjectDeleteRecoverAndDestroy()
+    {
+      User alice = Bridge.User();
+      string project = AddProject(alice, "a.txt", "b.txt");
+      string folder = Bridge.Folder("change"), local = Path.Combine(folder, project.Substring(1));
+      Bridge.Write(local, "new.txt", "new\n");
+      ServiceProvider service = (ServiceProvider)Bridge.Login(alice).Service;
+
+      using (new Dialogs()
+        .On("MainForm", f =>
+        {
+          if (!Open(f, project) || !Rows(f).Contains("new.txt||Unknown file")) return false;
+          Select(f, "new.txt");
+          Menu(f, "miAddToRepository");
+          return true;
+        })
+        .On("CommonCommandDialog", f => Dialogs.Click(f, "buttonOK"))
+        .On("MainForm", f =>
+        {
+          if (!Rows(f).Contains("new.txt|1|") || !Idle(f)) return false;
+          f.ActiveControl = Tree(f);
+          Menu(f, "miCreateNewProject");
+          return true;
+        })
+        .On("NewProjectDialog", f => { Dialogs.Set(f, "tbProjectName", "fresh"); Dialogs.Click(f, "buttonOK"); })
+        .On("MainForm", f =>
+        {
+          if (!Rows(f).Any(r => r.StartsWith("fresh|")) || !Idle(f)) return false;
+          Select(f, "a.txt");
+          Menu(f, "miRepositoryDelete");
+          return true;
+        })
+        .On("DeleteDialog", f => Dialogs.Click(f, "buttonOK"))
+        .On("MainForm", f =>
+        {
+          if (Rows(f).Any(r => r.StartsWith("a.txt|")) || !Idle(f)) return false;
+          Menu(f, "miShowRemoved");
+          Toolbar(f, "tbtnRefresh");
+          return true;
+        })
+        .On("MainForm", f =>
+        {
+          if (!Rows(f).Any(r => r.StartsWith("a.txt|1|Deleted"))) return false;
+          Select(f, "a.txt");
+          Menu(f, "miRecover");
+          return true;
+        })
+        .On("MainForm", f =>
+        {
+          if (!Rows(f).Contains("a.txt|1|") || !Idle(f)) return false;
+          Select(f, "b.txt");
+          Menu(f, "miRepositoryDelete");
+          return true;
+        })
+        .On("DeleteDialog", f =>
+        {
+          Dialogs.Get<CheckBox>(f, "cbPermanently").Checked = true;
+          Dialogs.Get<CheckBox>(f, "cbDeleteLocally").Checked = true;
+          Dialogs.Click(f, "buttonOK");
+        })
+        .On("MainForm", f =>
+        {
+          if (Rows(f).Any(r => r.StartsWith("b.txt|")) || !Idle(f)) return false;
+          f.Close();
+          return true;
+        }))
+        Start(Bridge.Url, "alice", "secret", "", folder);
+
+      Assert.True(service.IsControlled(project + "/new.txt"));
+      Assert.True(service.IsControlled(project + "/fresh"));
+      Assert.True(service.IsControlled(project + "/a.txt"));
+      Assert.False(service.IsControlled(project + "/b.txt"));
+      Assert.True(Directory.Exists(Path.Combine(local, "fresh")));
     }
 }
 }
