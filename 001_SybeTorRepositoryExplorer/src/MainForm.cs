@@ -1617,7 +1617,7 @@ namespace SybeTor.RepositoryExplorer
             Entry entry = (Entry)fetchEntry;
 
             string message = String.Format("  {0}: {1}\n", command.Name, entry.Path);
-            rtbMessageBox.Invoke(new ProgressCallback(rtbMessageBox.AppendText), new object[] {message});
+            rtbMessageBox.BeginInvoke(new ProgressCallback(rtbMessageBox.AppendText), new object[] {message});
           }
 
         break;
@@ -1661,10 +1661,11 @@ namespace SybeTor.RepositoryExplorer
     private void StartProgress(string message)
     {
       // Controls are written on the UI thread: under Mono, a control written from another thread
-      // can wait forever on the display.
+      // can wait forever on the display. The call is posted, so a worker that the UI thread stops
+      // and joins is never left waiting for it.
       if (InvokeRequired)
       {
-        Invoke(new ProgressCallback(StartProgress), new object[] {message});
+        BeginInvoke(new ProgressCallback(StartProgress), new object[] {message});
         return;
       }
 
@@ -1684,7 +1685,7 @@ namespace SybeTor.RepositoryExplorer
     {
       if (InvokeRequired)
       {
-        Invoke(new ProgressCallback(EndProgress), new object[] {result});
+        BeginInvoke(new ProgressCallback(EndProgress), new object[] {result});
         return;
       }
 
@@ -2311,7 +2312,7 @@ namespace SybeTor.RepositoryExplorer
     {
       if (InvokeRequired)
       {
-        Invoke(new MethodInvoker(DisableAll));
+        BeginInvoke(new MethodInvoker(DisableAll));
         return;
       }
 
@@ -3773,7 +3774,7 @@ namespace SybeTor.RepositoryExplorer
       catch(Exception e)
       {
         string message = String.Format("[{0}] edit: {1}\n", DateTime.Now.ToString("G"), e.Message);
-        rtbMessageBox.Invoke(new ProgressCallback(rtbMessageBox.AppendText), new object[] {message});
+        rtbMessageBox.BeginInvoke(new ProgressCallback(rtbMessageBox.AppendText), new object[] {message});
       }
     }
 

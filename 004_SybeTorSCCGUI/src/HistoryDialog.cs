@@ -70,6 +70,8 @@ public partial class HistoryDialog : System.Windows.Forms.Form
     commands.OnStart += new SCCClient.CommandQueueEventHandler(CommandStartHandler);
     commands.OnFinish += new SCCClient.CommandQueueEventHandler(CommandFinishHandler);
     commands.OnError += new SCCClient.CommandQueueEventHandler(ErrorHandler);
+    // The handlers are posted to this window, so it must exist before the first command runs.
+    CreateHandle();
     commands.Add(new SCCClient.QCommand(cmdHistory, entry, startDate, endDate) { options = SCCClient.CommandOptions.MarkReadOnly });
   }
   #endregion
@@ -343,6 +345,13 @@ public partial class HistoryDialog : System.Windows.Forms.Form
   #region CommandStartHandler
   private void CommandStartHandler(Object sender, SCCClient.CommandQueueEventArgs e)
   {
+    // The queue runs on its own thread; under Mono a control written from another thread can wait
+    // forever on the display, so the handler is posted to the UI thread.
+    if (InvokeRequired)
+    {
+      BeginInvoke(new SCCClient.CommandQueueEventHandler(CommandStartHandler), new object[] {sender, e});
+      return;
+    }
     SCCClient.QCommand cmd = e.CurrentCommand;
     string message = string.Format("{0} in progress...", cmd.Command.Name);
 
@@ -354,6 +363,13 @@ public partial class HistoryDialog : System.Windows.Forms.Form
   #region ErrorHandler
   private void ErrorHandler(Object sender, SCCClient.CommandQueueEventArgs e)
   {
+    // The queue runs on its own thread; under Mono a control written from another thread can wait
+    // forever on the display, so the handler is posted to the UI thread.
+    if (InvokeRequired)
+    {
+      BeginInvoke(new SCCClient.CommandQueueEventHandler(ErrorHandler), new object[] {sender, e});
+      return;
+    }
     Exception error = e.Error;
 
     EndProgress("error: " + error);
@@ -370,6 +386,13 @@ public partial class HistoryDialog : System.Windows.Forms.Form
   #region CommandFinishHandler
   private void CommandFinishHandler(Object sender, SCCClient.CommandQueueEventArgs e)
   {
+    // The queue runs on its own thread; under Mono a control written from another thread can wait
+    // forever on the display, so the handler is posted to the UI thread.
+    if (InvokeRequired)
+    {
+      BeginInvoke(new SCCClient.CommandQueueEventHandler(CommandFinishHandler), new object[] {sender, e});
+      return;
+    }
     SCCClient.QCommand cmd = e.CurrentCommand;
     string commandName = cmd.Command.Name;
       
@@ -396,6 +419,11 @@ public partial class HistoryDialog : System.Windows.Forms.Form
   #region FetchEntries
   private bool FetchEntries(SCCClient.Command command, SCCClient.IEntry[] entries, int total)
   {
+    if (InvokeRequired)
+    {
+      BeginInvoke(new SCCClient.FetchedEntryEventHandler(FetchEntries), new object[] {command, entries, total});
+      return true;
+    }
     switch (command.Name)
     {
       case "history":

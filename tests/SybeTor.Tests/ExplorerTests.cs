@@ -313,5 +313,127 @@ namespace SybeTor.Tests
       Assert.False(service.IsControlled(project + "/b.txt"));
       Assert.True(Directory.Exists(Path.Combine(local, "fresh")));
     }
+
+    /// <summary>Chooses a project in SelectProjectDialog once its tree shows it, and its listing is done.</summary>
+    static bool Choose(Form f, string project)
+    {
+      TreeView tree = Dialogs.Get<TreeView>(f, "Projects");
+      TreeNode node = tree.Nodes.Count == 0 ? null : tree.Nodes[0].Nodes.Cast<TreeNode>().FirstOrDefault(n => "/" + n.Text == project);
+      if (node == null || Dialogs.Get<StatusBar>(f, "statusBar1").Panels[1].Style == StatusBarPanelStyle.Text) return false;
+      if (tree.SelectedNode != node)
+      {
+        tree.SelectedNode = node;
+        return false;
+      }
+      Dialogs.Click(f, "OK");
+      return true;
+    }
+
+    [Fact]
+    public void MoveShareBranchHistoryLabelAndProperties()
+    {
+      User alice = Bridge.User();
+      CommandProcessor processor = Bridge.Login(alice);
+      string project = AddProject(alice, "m.txt", "s.txt", "l.txt"), other = AddProject(alice);
+      string folder = Bridge.Folder("more"), local = Path.Combine(folder, project.Substring(1));
+      ServiceProvider service = (ServiceProvider)processor.Service;
+      Entry labeled = Entry.GetInstance(alice.WorkingFolder, project + "/l.txt");
+      bool cloaked = false;
+
+      using (new Dialogs()
+        .On("MainForm", f =>
+        {
+          if (!Open(f, project) || Rows(f).Length < 3) return false;
+          Select(f, "m.txt");
+          Menu(f, "miMoveToProject");
+          return true;
+        })
+        .On("SelectProjectDialog", f => Choose(f, other))
+        .On("MainForm", f =>
+        {
+          if (Rows(f).Any(r => r.StartsWith("m.txt|")) || !Idle(f)) return false;
+          Select(f, "s.txt");
+          Menu(f, "miShare");
+          return true;
+        })
+        .On("SelectProjectDialog", f => Choose(f, other))
+        .On("MainForm", f =>
+        {
+          if (!service.IsControlled(other + "/s.txt") || !Idle(f)) return false;
+          Select(f, "s.txt");
+          Menu(f, "miBranch");
+          return true;
+        })
+        .On("CommonCommandDialog", f => Dialogs.Click(f, "buttonOK"))
+        .On("MainForm", f =>
+        {
+          if (!Idle(f)) return false;
+          Select(f, "l.txt");
+          Menu(f, "miHistory");
+          return true;
+        })
+        .On("HistoryPeriodDialog", f => Dialogs.Click(f, "buttonOK"))
+        .On("HistoryDialog", f =>
+        {
+          if (Dialogs.Get<ListView>(f, "HistoryList").Items.Count != 1) return false;
+          Dialogs.Click(f, "buttonClose");
+          return true;
+        })
+        .On("MainForm", f =>
+        {
+          f.ActiveControl = Tree(f);
+          Menu(f, "miCreateLabel");
+          return true;
+        })
+        .On("LabelNameDialog", f => { Dialogs.Set(f, "tbLabelName", "rel"); Dialogs.Click(f, "buttonOK"); })
+        .On("MainForm", f =>
+        {
+          if (!Idle(f)) return false;
+          processor.CheckOut(labeled, CommandOptions.None, "").MoveNext();
+          File.WriteAllText(labeled.LocalPath, "l.txt v2\n");
+          processor.CheckIn(labeled, CommandOptions.None, "").MoveNext();
+          f.ActiveControl = Tree(f);
+          Menu(f, "miGetLabeledVersion");
+          return true;
+        })
+        .On("GetLabelDialog", f => { Dialogs.Set(f, "tbLabelName", "rel"); Dialogs.Click(f, "buttonOK"); })
+        .On("MainForm", f =>
+        {
+          if (!File.Exists(Path.Combine(local, "l.txt")) || !Idle(f)) return false;
+          Select(f, "l.txt");
+          Menu(f, "miProperties");
+          return true;
+        })
+        .On("FilePropertiesDialog", f => { Dialogs.Get<CheckBox>(f, "cbDeleted").Checked = true; Dialogs.Click(f, "buttonOK"); })
+        .On("MainForm", f =>
+        {
+          if (service.IsControlled(project + "/l.txt") || !Idle(f)) return false;
+          f.ActiveControl = Tree(f);
+          Menu(f, "miProperties");
+          return true;
+        })
+        .On("ProjectPropertiesDialog", f =>
+        {
+          if (Dialogs.Get<System.Windows.Forms.Label>(f, "lblFilesInfo").Text.Contains("Collecting")) return false;
+          Dialogs.Get<CheckBox>(f, "cbCloakedProject").Checked = true;
+          Dialogs.Click(f, "button1");
+          return true;
+        })
+        .On("MainForm", f =>
+        {
+          cloaked = Field<TreeView>(f, "WorkingFolderTree").SelectedNode != null && Entry.GetInstance(folder, project).IsCloaked;
+          if (!cloaked) return false;
+          f.Close();
+          return true;
+        }))
+        Start(Bridge.Url, "alice", "secret", "", folder);
+
+      Assert.True(service.IsControlled(other + "/m.txt"));
+      Entry branched = (Entry)new SybeTor.SCCClient.List(service).Execute(Entry.GetInstance(alice.WorkingFolder, project + "/s.txt"), CommandOptions.None)[0];
+      Assert.False(branched.IsShared);
+      Assert.Equal("Branched", branched.Action);
+      Assert.Equal("l.txt v1\n", File.ReadAllText(Path.Combine(local, "l.txt")));
+      Assert.True(cloaked);
+    }
 }
 }
