@@ -1514,15 +1514,16 @@ namespace SybeTor.RepositoryExplorer
       if (cmdList.Name == command.Command.Name)
       {
         // The finish event can come from the queue's worker thread, so tree and list updates are
-        // marshalled to the UI thread through the delegates created in the constructor.
-        WorkingFolderTree.Invoke(
+        // posted to the UI thread through the delegates created in the constructor; posted, so a
+        // worker that the UI thread stops and joins is never left waiting for it.
+        WorkingFolderTree.BeginInvoke(
           updateTreeView, new object[] {command.Entries[0], e.Entries}
         );
       
         // With no selected node there is no folder to show. The tree is still updated above so the
         // root can appear.
         if (null != (WorkingFolderTree.SelectedNode))
-          CurrentFolderList.Invoke(updateListView, new object[] {e.Entries});
+          CurrentFolderList.BeginInvoke(updateListView, new object[] {e.Entries});
 
         if (config.MainForm.AutoRefreshList)
           refreshTimer.Start();
@@ -3045,8 +3046,8 @@ namespace SybeTor.RepositoryExplorer
         folder = link.Entry;
 
         ArrayList entries = null;
-        // Stops at the first name missing from the cache. If the first is missing, or the folder
-        // has no known children, entries stays null and a list is fetched.
+        // Stops at the first name missing from the cache. If any is missing, or the folder has no
+        // known children, entries is null and a list is fetched.
         for(int i = 0; i < link.Count; i++)
         {
           string path = Descriptor.NormailzePath(folder.Path + "/" + link[i]);
@@ -3054,7 +3055,10 @@ namespace SybeTor.RepositoryExplorer
           Entry entry = entryCache[path];
 
           if (null == entry)
+          {
+            entries = null;
             break;
+          }
 
           if (null == entries)
             entries = new ArrayList();
@@ -3064,11 +3068,11 @@ namespace SybeTor.RepositoryExplorer
 
         if (null != entries)
         {
-          WorkingFolderTree.Invoke(
+          WorkingFolderTree.BeginInvoke(
             updateTreeView, new object[] {folder.Path, entries}
           );
 
-          CurrentFolderList.Invoke(updateListView, new object[] {entries});
+          CurrentFolderList.BeginInvoke(updateListView, new object[] {entries});
 
           return;
         }

@@ -435,5 +435,63 @@ namespace SybeTor.Tests
       Assert.Equal("l.txt v1\n", File.ReadAllText(Path.Combine(local, "l.txt")));
       Assert.True(cloaked);
     }
+
+    [Fact]
+    public void ViewAndEditSettingsAndAbout()
+    {
+      User alice = Bridge.User();
+      string project = AddProject(alice, "v.txt", "e.txt");
+      string folder = Bridge.Folder("edit"), opened = DiffTests.CatchOpenedPages();
+      string editor = Bridge.Write(Bridge.Folder("editor"), "editor.sh", "#!/bin/sh\necho edited >> \"$1\"\n");
+      System.Diagnostics.Process.Start("chmod", "+x " + editor).WaitForExit();
+      Config saved = Config.Load();
+      string version = null;
+
+      try
+      {
+        using (new Dialogs()
+          .On("MainForm", f =>
+          {
+            if (!Open(f, project) || Rows(f).Length < 2) return false;
+            Select(f, "v.txt");
+            Menu(f, "miViewFile");
+            Menu(f, "miSettings");
+            return true;
+          })
+          .On("SettingsDialog", f =>
+          {
+            Dialogs.Get<ComboBox>(f, "cmbLocalFilesFileViewer").SelectedIndex = 1;
+            Dialogs.Set(f, "tbLocalFilesExternalFileViewer", editor);
+            Dialogs.Get<CheckBox>(f, "cbMainFormShowToolbar").Checked = false;
+            Dialogs.Click(f, "buttonOK");
+          })
+          .On("MainForm", f =>
+          {
+            if (!Idle(f) || !File.Exists(Path.Combine(folder, project.Substring(1), "v.txt"))) return false;
+            Assert.False(Field<ToolBar>(f, "tbMain").Visible);
+            Select(f, "e.txt");
+            Menu(f, "miEditFile");
+            Menu(f, "miAbout");
+            return true;
+          })
+          .On("AboutDialog", f => { version = Dialogs.Get<System.Windows.Forms.Label>(f, "lblVersion").Text; Dialogs.Click(f, "buttonOK"); })
+          .On("MainForm", f =>
+          {
+            string edited = Path.Combine(folder, project.Substring(1), "e.txt");
+            if (!Idle(f) || !File.Exists(edited) || !File.ReadAllText(edited).Contains("edited")) return false;
+            f.Close();
+            return true;
+          }))
+          Start(Bridge.Url, "alice", "secret", "", folder);
+      }
+      finally
+      {
+        saved.Save();
+      }
+
+      Assert.Contains("v.txt v1\n", DiffTests.WaitForPages(opened, 1));
+      Assert.Equal("e.txt v1\nedited\n", File.ReadAllText(Path.Combine(folder, project.Substring(1), "e.txt")));
+      Assert.StartsWith("Version 1.0.0", version);
+    }
 }
 }
