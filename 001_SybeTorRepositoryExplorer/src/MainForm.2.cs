@@ -29,10 +29,15 @@ namespace SybeTor.RepositoryExplorer
       if (config.LocalFiles.SetCurrentTime)
         options |= CommandOptions.SetCurrentTime;
 
+      bool checkOut = edit && config.SourceControl.DoCheckOutBeforeEdit;
+
+      // An edit that checks out updates the list itself. A list started here as well could run on
+      // the session at the same time as its check-out, and take the check-out's listing.
       if (!entry.Exists)
       {
         cmdGet.ProcessEntry(entry, options);
-        UpdateEntry(entry);
+        if (!checkOut)
+          UpdateEntry(entry);
       }
 
       ProcessStartInfo info;
@@ -42,7 +47,7 @@ namespace SybeTor.RepositoryExplorer
       else
         info = SybeTor.Utils.ShellHelper.OpenInfo(entry.LocalPath);
 
-      if (edit && config.SourceControl.DoCheckOutBeforeEdit)
+      if (checkOut)
       {
         EditCallback callback = new EditCallback(Edit);
 

@@ -1436,8 +1436,9 @@ namespace SybeTor.RepositoryExplorer
       // so a timer tick cannot queue a second list while this one runs. It is restarted at 1504.
       if (cmdList.Name == command.Command.Name)
       {
+        // Posted: the timer belongs to the UI thread, and this handler runs on the queue's worker.
         if (config.MainForm.AutoRefreshList)
-          refreshTimer.Stop();
+          BeginInvoke(new MethodInvoker(refreshTimer.Stop));
 
         progressMessage = String.Format(
           "[{0}] list of \"{1}\": in progress...\n"
@@ -1526,7 +1527,7 @@ namespace SybeTor.RepositoryExplorer
           CurrentFolderList.BeginInvoke(updateListView, new object[] {e.Entries});
 
         if (config.MainForm.AutoRefreshList)
-          refreshTimer.Start();
+          BeginInvoke(new MethodInvoker(refreshTimer.Start));
       }
       else if (cmdDelete.Name == command.Command.Name || cmdDestroy.Name == command.Command.Name || cmdAdd.Name == command.Command.Name)
         UpdateList(null);

@@ -437,12 +437,90 @@ namespace SybeTor.Tests
     }
 
     [Fact]
+    public void SetWorkingFolderThenLogInAutoRefreshAndLogPane()
+    {
+      User alice = Bridge.User(), bob = Bridge.User("bob", "hunter2");
+      string project = AddProject(alice, "w.txt");
+      string folder = Bridge.Folder("refresh");
+      Bridge.Write(Path.Combine(folder, project.Substring(1)), "mine.txt", "not added\n");
+      Config saved = Config.Load(), config = Config.Load();
+      config.MainForm.AutoRefreshList = true;
+      config.MainForm.RefreshTime = 1000;
+      config.Save();
+      Form main = null;
+      string copied = null;
+
+      try
+      {
+        using (new Dialogs()
+          .On("MainForm", f =>
+          {
+            main = f;
+            Menu(f, "miSetWorkingFolder");
+          })
+          .On("", f =>
+          {
+            Field<FolderBrowserDialog>(main, "openFolderDialog").SelectedPath = folder;
+            f.BeginInvoke(new MethodInvoker(f.Controls.OfType<Button>().Single(b => b.Text == "OK").PerformClick));
+          })
+          .On("MainForm", f =>
+          {
+            if (Application.OpenForms.Cast<Form>().Any(o => o != f && o.Visible)) return false;
+            Menu(f, "miLogin");
+            return true;
+          })
+          .On("LoginDialog", f =>
+          {
+            Dialogs.Set(f, "tbUserName", "alice");
+            Dialogs.Set(f, "tbPassword", "secret");
+            Dialogs.Set(f, "tbServiceURL", Bridge.Url);
+            Dialogs.Click(f, "buttonOK");
+          })
+          .On("MainForm", f =>
+          {
+            if (!Open(f, project) || !Rows(f).Contains("mine.txt||Unknown file") || !Idle(f)) return false;
+            Assert.Contains("w.txt|1|Missing", Rows(f));
+            Bridge.Login(bob).CheckOut(Entry.GetInstance(bob.WorkingFolder, project + "/w.txt"), CommandOptions.None, "").MoveNext();
+            return true;
+          })
+          .On("MainForm", f =>
+          {
+            if (!Rows(f).Contains("w.txt|1|Checked by bob; missing") || !Idle(f)) return false;
+            Menu(f, "menuItem4");
+            Menu(f, "menuItem8");
+            return true;
+          })
+          .On("MainForm", f =>
+          {
+            copied = Clipboard.GetText();
+            Menu(f, "menuItem10");
+            return true;
+          })
+          .On("MainForm", f =>
+          {
+            if (Log(f).Length != 0) return false;
+            f.Close();
+            return true;
+          }))
+          Start();
+
+        Assert.Equal(folder, Config.Load().LocalFiles.WorkingFolder);
+      }
+      finally
+      {
+        saved.Save();
+      }
+
+      Assert.Contains("list of \"" + project + "\": Done", copied);
+    }
+
+    [Fact]
     public void ViewAndEditSettingsAndAbout()
     {
       User alice = Bridge.User();
       string project = AddProject(alice, "v.txt", "e.txt");
       string folder = Bridge.Folder("edit"), opened = DiffTests.CatchOpenedPages();
-      string editor = Bridge.Write(Bridge.Folder("editor"), "editor.sh", "#!/bin/sh\necho edited >> \"$1\"\n");
+      string editor = Bridge.Write(Bridge.Folder("editor"), "editor.sh", "#!/bin/sh\nsleep 1\necho edited >> \"$1\"\n");
       System.Diagnostics.Process.Start("chmod", "+x " + editor).WaitForExit();
       Config saved = Config.Load();
       string version = null;
@@ -463,6 +541,8 @@ namespace SybeTor.Tests
             Dialogs.Get<ComboBox>(f, "cmbLocalFilesFileViewer").SelectedIndex = 1;
             Dialogs.Set(f, "tbLocalFilesExternalFileViewer", editor);
             Dialogs.Get<CheckBox>(f, "cbMainFormShowToolbar").Checked = false;
+            Dialogs.Get<CheckBox>(f, "cbSourceControlDoCheckOutBeforeEdit").Checked = true;
+            Dialogs.Get<CheckBox>(f, "cbSourceControlKeepCheckedOut").Checked = true;
             Dialogs.Click(f, "buttonOK");
           })
           .On("MainForm", f =>
@@ -477,8 +557,16 @@ namespace SybeTor.Tests
           .On("AboutDialog", f => { version = Dialogs.Get<System.Windows.Forms.Label>(f, "lblVersion").Text; Dialogs.Click(f, "buttonOK"); })
           .On("MainForm", f =>
           {
-            string edited = Path.Combine(folder, project.Substring(1), "e.txt");
-            if (!Idle(f) || !File.Exists(edited) || !File.ReadAllText(edited).Contains("edited")) return false;
+            if (!Idle(f) || !Rows(f).Contains("e.txt|2|Checked by alice")) return false;
+            File.WriteAllText(Path.Combine(folder, project.Substring(1), "e.txt"), "e.txt v3\n");
+            Select(f, "e.txt");
+            Menu(f, "miCheckIn");
+            return true;
+          })
+          .On("CommonCommandDialog", f => Dialogs.Click(f, "buttonOK"))
+          .On("MainForm", f =>
+          {
+            if (!Idle(f) || !Rows(f).Contains("e.txt|3|Checked by alice")) return false;
             f.Close();
             return true;
           }))
@@ -490,7 +578,8 @@ namespace SybeTor.Tests
       }
 
       Assert.Contains("v.txt v1\n", DiffTests.WaitForPages(opened, 1));
-      Assert.Equal("e.txt v1\nedited\n", File.ReadAllText(Path.Combine(folder, project.Substring(1), "e.txt")));
+      Stream second = ((ServiceProvider)Bridge.Login(alice).Service).GetVersion(project + "/e.txt", "2", out long ticks);
+      Assert.Equal("e.txt v1\nedited\n", new StreamReader(second).ReadToEnd());
       Assert.StartsWith("Version 1.0.0", version);
     }
 }
