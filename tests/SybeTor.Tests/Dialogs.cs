@@ -57,6 +57,15 @@ namespace SybeTor.Tests
       Get<Control>(form, name).Text = text;
     }
 
+    /// <summary>
+    /// Whether a dialog of the library runs a command: its status bar's icon panel shows progress.
+    /// Closing it then would abort the command, which the dialog reports as an error.
+    /// </summary>
+    public static bool Busy(Form form)
+    {
+      return Get<StatusBar>(form, "statusBar1").Panels[1].Style == StatusBarPanelStyle.Text;
+    }
+
     /// <summary>Clicks after the step returns, so that a dialog the click opens is answered too.</summary>
     public static void Click(Form form, string name)
     {

@@ -319,7 +319,7 @@ namespace SybeTor.Tests
     {
       TreeView tree = Dialogs.Get<TreeView>(f, "Projects");
       TreeNode node = tree.Nodes.Count == 0 ? null : tree.Nodes[0].Nodes.Cast<TreeNode>().FirstOrDefault(n => "/" + n.Text == project);
-      if (node == null || Dialogs.Get<StatusBar>(f, "statusBar1").Panels[1].Style == StatusBarPanelStyle.Text) return false;
+      if (node == null || Dialogs.Busy(f)) return false;
       if (tree.SelectedNode != node)
       {
         tree.SelectedNode = node;

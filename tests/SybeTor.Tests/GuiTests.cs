@@ -82,7 +82,7 @@ namespace SybeTor.Tests
         })
         .On("SelectProjectDialog", f =>
         {
-          if (!((ServiceProvider)processor.Service).IsControlled(project + "/made")) return false;
+          if (Dialogs.Busy(f) || !((ServiceProvider)processor.Service).IsControlled(project + "/made")) return false;
           Dialogs.Click(f, "OK");
           return true;
         }))
@@ -142,7 +142,7 @@ namespace SybeTor.Tests
         .On("GetDialog", f => { Dialogs.Set(f, "tbLocalPath", into); Dialogs.Click(f, "buttonOK"); })
         .On("HistoryDialog", f =>
         {
-          if (!File.Exists(Path.Combine(into, "a.txt"))) return false;
+          if (Dialogs.Busy(f) || !File.Exists(Path.Combine(into, "a.txt"))) return false;
           Dialogs.Click(f, "buttonReport");
           Dialogs.Click(f, "buttonClose");
           return true;
@@ -173,7 +173,9 @@ namespace SybeTor.Tests
       Config config = Config.Load();
       config.LocalFiles.WorkingFolder = user.WorkingFolder;
       config.Save();
-      Func<Entry> latest = () => (Entry)new SybeTor.SCCClient.List(service).Execute(file, CommandOptions.None)[0];
+      // Read through a session of its own: the dialog's queue lists through the other one meanwhile.
+      ServiceProvider own = new ServiceProvider(service);
+      Func<Entry> latest = () => (Entry)new SybeTor.SCCClient.List(own).Execute(file, CommandOptions.None)[0];
 
       using (new Dialogs()
         .On("HistoryPeriodDialog", f => Dialogs.Click(f, "buttonOK"))
@@ -190,7 +192,7 @@ namespace SybeTor.Tests
         .On("CommonCommandDialog", f => { Dialogs.Set(f, "tbComments", "back to one"); Dialogs.Click(f, "buttonOK"); })
         .On("HistoryDialog", f =>
         {
-          if (latest().Version != "3") return false;
+          if (Dialogs.Busy(f) || latest().Version != "3") return false;
           Dialogs.Click(f, "buttonClose");
           return true;
         }))
