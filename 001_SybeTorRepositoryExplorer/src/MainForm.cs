@@ -2310,6 +2310,22 @@ namespace SybeTor.RepositoryExplorer
       }
     }
 
+    /// <summary>
+    /// Puts the login commands in the logged-in state; DisableAll puts them back.
+    /// </summary>
+    private void EnableLogout()
+    {
+      if (InvokeRequired)
+      {
+        BeginInvoke(new MethodInvoker(EnableLogout));
+        return;
+      }
+
+      miLogin.Enabled = false;
+      miLogout.Enabled = true;
+      tbtnLogin.Pushed = true;
+    }
+
     private void DisableAll()
     {
       if (InvokeRequired)
@@ -2908,6 +2924,7 @@ namespace SybeTor.RepositoryExplorer
       cmdRecover = new Recover (service);
       
       EndProgress(null);
+      EnableLogout();
       
       // A null argument clears the selected folder's child names, if any, and then starts the
       // first listing through listTimer_Tick.
