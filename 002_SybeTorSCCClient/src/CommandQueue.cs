@@ -237,10 +237,11 @@ namespace SybeTor.SCCClient
 					catch (Exception e)
 					{
 						// After an error the remaining commands are dropped, and the loop then
-						// ends on the empty queue.
+						// ends on the empty queue. A web call hands on an abort wrapped in a
+						// WebException; Stop has cleared isActive then, and it is no error.
 						queue.Clear();
 
-						if (OnError != null) OnError(this, new CommandQueueEventArgs(qCommand, e));
+						if (OnError != null && isActive) OnError(this, new CommandQueueEventArgs(qCommand, e));
 					}
 					finally
 					{

@@ -857,7 +857,6 @@ public partial class HistoryDialog : System.Windows.Forms.Form
     {
       Process process = Process.Start(info);
       
-      process.Start();
       process.WaitForExit();
       process.Close();
       

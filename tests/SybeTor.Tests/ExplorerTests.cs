@@ -24,6 +24,7 @@ namespace SybeTor.Tests
     static void Menu(Form form, string name)
     {
       MenuItem item = Field<MenuItem>(form, name);
+      Assert.True(item.Enabled, name + " is disabled");
       form.BeginInvoke(new MethodInvoker(item.PerformClick));
     }
 

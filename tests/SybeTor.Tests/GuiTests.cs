@@ -207,6 +207,52 @@ namespace SybeTor.Tests
     }
 
     [Fact]
+    public void DoHistoryDiffsThroughTheExternalUtilityOnce()
+    {
+      User user = Bridge.User();
+      CommandProcessor processor = Bridge.Login(user);
+      string project = AddProject(processor, user, "x.txt");
+      Entry file = Entry.GetInstance(user.WorkingFolder, project + "/x.txt");
+      string opened = DiffTests.CatchOpenedPages(), runs = Path.Combine(Bridge.Folder("runs"), "runs.log");
+      string utility = Bridge.Write(Bridge.Folder("utility"), "diff.sh", "#!/bin/sh\necho run >> " + runs + "\necho \"<p>$(cat \"$1\") / $(cat \"$2\")</p>\" > \"$3\"\n");
+      System.Diagnostics.Process.Start("chmod", "+x " + utility).WaitForExit();
+      Config config = Config.Load();
+      config.LocalFiles.WorkingFolder = user.WorkingFolder;
+      config.SourceControl.ExternalDiffUtility = utility + " %1 %2 %3";
+      config.Save();
+      File.WriteAllText(file.LocalPath, "x.txt mine\n");
+
+      try
+      {
+        using (new Dialogs()
+          .On("HistoryPeriodDialog", f => Dialogs.Click(f, "buttonOK"))
+          .On("HistoryDialog", f =>
+          {
+            ListView list = Dialogs.Get<ListView>(f, "HistoryList");
+            if (list.Items.Count < 1 || Dialogs.Busy(f)) return false;
+            list.Items[0].Selected = true;
+            Dialogs.Click(f, "buttonDiff");
+            return true;
+          })
+          .On("HistoryDialog", f =>
+          {
+            if (Directory.GetFiles(opened).Length == 0) return false;
+            Dialogs.Click(f, "buttonClose");
+            return true;
+          }))
+          new SccGUI().DoHistory(processor.Service, file);
+      }
+      finally
+      {
+        config.SourceControl.ExternalDiffUtility = "";
+        config.Save();
+      }
+
+      Assert.Equal(new[] { "<p>x.txt mine / x.txt v1</p>\n" }, DiffTests.WaitForPages(opened, 1));
+      Assert.Equal(new[] { "run" }, File.ReadAllLines(runs));
+    }
+
+    [Fact]
     public void DoPropertiesOfAFileAndOfAProjectSavingTheCloak()
     {
       User user = Bridge.User();
