@@ -21,6 +21,8 @@ namespace SybeTor.Tests
     public static readonly string Root = FindRoot();
     public static readonly string Url;
     public static readonly string Temp = Path.Combine(Path.GetTempPath(), "sybetor-tests-" + Process.GetCurrentProcess().Id);
+    /// <summary>The process of the first stand-in, the one at Url.</summary>
+    public static Process Server { get { return server; } }
     static Process server;
 
     static Bridge()

@@ -57,6 +57,36 @@ namespace SybeTor.Tests
     }
 
     [Fact]
+    public void StoppingTheQueueInTheMidstOfAWebCallIsNoError()
+    {
+      User user = Bridge.User();
+      CommandProcessor processor = Bridge.Login(user);
+      string project = AddProject(processor, user, "a.txt");
+      CommandQueue queue = new CommandQueue();
+      bool started = false;
+      Exception error = null;
+      queue.OnStart += delegate { started = true; };
+      queue.OnError += (sender, e) => error = e.Error;
+
+      // The stand-in is held still, so the command waits in its first call when the queue stops.
+      System.Diagnostics.Process.Start("kill", "-STOP " + Bridge.Server.Id).WaitForExit();
+      try
+      {
+        queue.Add(new QCommand(new Get(Service(processor)), Entry.GetInstance(user.WorkingFolder, project + "/a.txt")));
+        for (int i = 0; i < 100 && !started; i++) Thread.Sleep(50);
+        Thread.Sleep(500);
+        queue.Stop();
+      }
+      finally
+      {
+        System.Diagnostics.Process.Start("kill", "-CONT " + Bridge.Server.Id).WaitForExit();
+      }
+
+      Assert.True(started);
+      Assert.Null(error);
+    }
+
+    [Fact]
     public void AddAProjectWithItsFilesDetectingBinaries()
     {
       User user = Bridge.User();
