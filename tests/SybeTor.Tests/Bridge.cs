@@ -29,7 +29,6 @@ namespace SybeTor.Tests
     {
       Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Temp, "config"));
       Url = Start("--user alice:secret --user bob:hunter2");
-      AppDomain.CurrentDomain.ProcessExit += delegate { try { server.Kill(); } catch { } };
     }
 
     /// <summary>Starts one more stand-in with other arguments; it ends with the test run.</summary>
@@ -47,7 +46,10 @@ namespace SybeTor.Tests
       process.BeginOutputReadLine();
       process.BeginErrorReadLine();
       server = server ?? process;
-      if (server != process) AppDomain.CurrentDomain.ProcessExit += delegate { try { process.Kill(); } catch { } };
+      // xunit runs the tests in an AppDomain of its own, which is unloaded before the process ends.
+      EventHandler stop = delegate { try { process.Kill(); } catch { } };
+      AppDomain.CurrentDomain.ProcessExit += stop;
+      AppDomain.CurrentDomain.DomainUnload += stop;
       for (int i = 0; i < 300; i++)
       {
         try { using (new TcpClient("127.0.0.1", port)) return $"http://127.0.0.1:{port}/Repository.asmx"; }

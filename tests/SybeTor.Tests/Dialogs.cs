@@ -70,6 +70,7 @@ namespace SybeTor.Tests
     public static void Click(Form form, string name)
     {
       Button button = Get<Button>(form, name);
+      if (!button.Enabled) throw new InvalidOperationException(name + " is disabled");
       form.BeginInvoke(new MethodInvoker(button.PerformClick));
     }
 
