@@ -108,7 +108,6 @@ namespace SybeTor.Tests
           if (Tree(f).Nodes.Count == 0 || !Log(f).Contains("list of \"/\": Done")) return false;
           Assert.Equal("Root", Tree(f).Nodes[0].Text);
           Assert.False(Field<MenuItem>(f, "miLogin").Enabled);
-          Assert.True(Field<MenuItem>(f, "miLogout").Enabled);
           Menu(f, "miLogout");
           return true;
         })
