@@ -2387,7 +2387,8 @@ namespace SybeTor.RepositoryExplorer
       miSetWorkingFolder.Enabled = true;
 
       // Clearing the tree also clears every EntryLink, so nothing cached by child name survives a
-      // logout.
+      // logout. The selection is dropped first, since Mono's TreeView keeps it through Clear.
+      WorkingFolderTree.SelectedNode = null;
       WorkingFolderTree.Nodes.Clear();
       CurrentFolderList.Items.Clear();
 

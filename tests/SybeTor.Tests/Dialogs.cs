@@ -31,6 +31,7 @@ namespace SybeTor.Tests
           Error = e;
           steps.Clear();
           form.DialogResult = DialogResult.Cancel;
+          if (!form.Modal) form.Close();
         }
       };
       timer.Start();

@@ -99,22 +99,48 @@ namespace SybeTor.Tests
     }
 
     [Fact]
-    public void StartLoggedInOrBareLogOutAndAWrongPasswordIsLogged()
+    public void StartLoggedInOrBareLogOutAndInAgainAndAWrongPasswordIsLogged()
     {
-      string folder = Bridge.Folder("explorer");
+      string folder = Bridge.Folder("explorer"), project = AddProject(Bridge.User(), "a.txt");
       using (new Dialogs()
         .On("MainForm", f =>
         {
           if (Tree(f).Nodes.Count == 0 || !Log(f).Contains("list of \"/\": Done")) return false;
           Assert.Equal("Root", Tree(f).Nodes[0].Text);
           Assert.False(Field<MenuItem>(f, "miLogin").Enabled);
+          return Open(f, project);
+        })
+        .On("MainForm", f =>
+        {
+          if (Rows(f).Length == 0 || !Idle(f)) return false;
           Menu(f, "miLogout");
           return true;
         })
         .On("MainForm", f =>
         {
           if (Tree(f).Nodes.Count != 0 || !Log(f).Contains("logout: Done")) return false;
-          Assert.True(Field<MenuItem>(f, "miLogin").Enabled);
+          Menu(f, "miLogin");
+          return true;
+        })
+        .On("LoginDialog", f =>
+        {
+          Dialogs.Set(f, "tbUserName", "alice");
+          Dialogs.Set(f, "tbPassword", "secret");
+          Dialogs.Set(f, "tbServiceURL", Bridge.Url);
+          Dialogs.Click(f, "buttonOK");
+        })
+        .On("MainForm", f =>
+        {
+          string relisted = Idle(f) ? Log(f).Substring(Log(f).LastIndexOf("login: Done")) : "";
+          if (!relisted.Contains("list of") || Tree(f).Nodes.Count == 0) return false;
+          Assert.Contains("list of \"/\": Done", relisted);
+          Assert.Contains(project.Substring(1), Tree(f).Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
+          return Open(f, "/");
+        })
+        .On("MainForm", f =>
+        {
+          if (!Idle(f)) return false;
+          Assert.Contains(project.Substring(1), List(f).Items.Cast<ListViewItem>().Select(i => i.Text));
           f.Close();
           return true;
         }))
