@@ -71,6 +71,9 @@ namespace SybeTor.SCCGUI
           SybeTor.SCCClient.localhost.FilterOptions.FILE
           | SybeTor.SCCClient.localhost.FilterOptions.FOLDER
           | SybeTor.SCCClient.localhost.FilterOptions.DELETED
+          | SybeTor.SCCClient.localhost.FilterOptions.BINARY
+          | SybeTor.SCCClient.localhost.FilterOptions.SHARED
+          | SybeTor.SCCClient.localhost.FilterOptions.CHECKED
         },
         callback,
         execute);
@@ -227,7 +230,7 @@ namespace SybeTor.SCCGUI
       // 
       this.lblFoldersInfo.Location = new System.Drawing.Point(8, 17);
       this.lblFoldersInfo.Name = "lblFoldersInfo";
-      this.lblFoldersInfo.Size = new System.Drawing.Size(352, 13);
+      this.lblFoldersInfo.Size = new System.Drawing.Size(352, 16);
       this.lblFoldersInfo.TabIndex = 4;
       this.lblFoldersInfo.Text = "Collecting information about folders in the progress...";
       // 
@@ -277,7 +280,7 @@ namespace SybeTor.SCCGUI
       // 
       this.lblVersion.Location = new System.Drawing.Point(8, 17);
       this.lblVersion.Name = "lblVersion";
-      this.lblVersion.Size = new System.Drawing.Size(352, 13);
+      this.lblVersion.Size = new System.Drawing.Size(352, 16);
       this.lblVersion.TabIndex = 4;
       this.lblVersion.Text = "Version: {0}  Date: {1}";
       // 

@@ -258,6 +258,9 @@ namespace SybeTor.Tests
       User user = Bridge.User();
       CommandProcessor processor = Bridge.Login(user);
       string project = AddProject(processor, user, "a.txt", "sub/b.txt");
+      string binary = Path.Combine(user.WorkingFolder, project.Substring(1), "c.bin");
+      File.WriteAllBytes(binary, new byte[] { 1, 0, 2, 3 });
+      processor.Add((Entry)new FileInfo(binary), CommandOptions.None, "binary", FileType.AUTO_DETECT).MoveNext();
       IListIterator listed = processor.List(Entry.GetInstance(user.WorkingFolder, project), true, false);
       Entry folder = null, file = null;
       while (listed.MoveNext())
@@ -281,7 +284,7 @@ namespace SybeTor.Tests
         new SccGUI().DoProperties(processor.Service, folder);
       }
       Assert.StartsWith("Version: 1  Date: ", version);
-      Assert.Equal("1 subprojects; 9 bytes in 1 files", content);
+      Assert.Equal("1 subprojects; 13 bytes in 2 files", content);
       Assert.True(Entry.GetInstance(user.WorkingFolder, project).IsCloaked);
     }
 
