@@ -631,6 +631,14 @@ public partial class HistoryDialog : System.Windows.Forms.Form
   }
   private void ShowFileProperties(IAsyncResult ar)
   {
+    // The window is shown on the dialog's own thread: one shown on this pool thread leaves Mono's
+    // Windows Forms context behind on it, and a later web call then waits on a dead message loop.
+    if (InvokeRequired)
+    {
+      BeginInvoke(new AsyncCallback(ShowFileProperties), new object[] {ar});
+      return;
+    }
+
     State state = (State)ar.AsyncState;
 
     state.dlgt.EndInvoke(ar);
@@ -759,6 +767,7 @@ public partial class HistoryDialog : System.Windows.Forms.Form
     callback.EndInvoke(ar);
   }
   private delegate void DiffFilesCallback(SCCClient.Entry entry1, SCCClient.Entry entry2);
+  private delegate System.Windows.Forms.DialogResult MessageCallback(string text);
   private void diff_Click(object sender, System.EventArgs e)
   {
     int count = HistoryList.SelectedItems.Count;
@@ -851,8 +860,9 @@ public partial class HistoryDialog : System.Windows.Forms.Form
     info.WindowStyle = ProcessWindowStyle.Hidden;
     info.UseShellExecute = false;
 
+    // Shown on the dialog's own thread, for the reason given at ShowFileProperties.
     if (!System.IO.File.Exists(info.FileName))
-      System.Windows.Forms.MessageBox.Show("Wrong path to the external diff utility");
+      BeginInvoke(new MessageCallback(System.Windows.Forms.MessageBox.Show), new object[] {"Wrong path to the external diff utility"});
     else
     {
       Process process = Process.Start(info);

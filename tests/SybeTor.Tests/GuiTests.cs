@@ -207,6 +207,65 @@ namespace SybeTor.Tests
     }
 
     [Fact]
+    public void DoHistoryDetailsAndAWrongDiffUtilityLeaveTheNextWebCallWorking()
+    {
+      User user = Bridge.User();
+      CommandProcessor processor = Bridge.Login(user);
+      string project = AddProject(processor, user, "a.txt");
+      Entry file = Entry.GetInstance(user.WorkingFolder, project + "/a.txt");
+      processor.CheckOut(file, CommandOptions.None, "").MoveNext();
+      File.WriteAllText(file.LocalPath, "a.txt v2\n");
+      processor.CheckIn(file, CommandOptions.None, "second").MoveNext();
+      Config config = Config.Load();
+      config.LocalFiles.WorkingFolder = user.WorkingFolder;
+      config.SourceControl.ExternalDiffUtility = Path.Combine(user.WorkingFolder, "none") + " %1 %2 %3";
+      config.Save();
+      Func<Form> box = () => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm");
+
+      // The next call hung in about half of the runs, so each round is made a few times.
+      try
+      {
+        for (int i = 0; i < 3; i++)
+        {
+          string version = null;
+          using (new Dialogs()
+            .On("HistoryPeriodDialog", f => Dialogs.Click(f, "buttonOK"))
+            .On("HistoryDialog", f =>
+            {
+              ListView list = Dialogs.Get<ListView>(f, "HistoryList");
+              if (list.Items.Count < 2 || Dialogs.Busy(f)) return false;
+              list.Items[1].Selected = true;
+              Dialogs.Click(f, "buttonDetails");
+              return true;
+            })
+            .On("FilePropertiesDialog", f => { version = Dialogs.Get<System.Windows.Forms.Label>(f, "lblVersion").Text; Dialogs.Click(f, "buttonOK"); })
+            .On("HistoryDialog", f => Dialogs.Click(f, "buttonDiff"))
+            .On("HistoryDialog", f =>
+            {
+              if (box() == null) return false;
+              box().BeginInvoke(new MethodInvoker(box().Close));
+              return true;
+            })
+            .On("HistoryDialog", f =>
+            {
+              if (box() != null) return false;
+              Dialogs.Click(f, "buttonClose");
+              return true;
+            }))
+            new SccGUI().DoHistory(processor.Service, file);
+
+          Assert.StartsWith("Version: 1 ", version);
+          Assert.Equal("second", ((Entry)new SybeTor.SCCClient.List((ServiceProvider)processor.Service).Execute(file, CommandOptions.None)[0]).Comment);
+        }
+      }
+      finally
+      {
+        config.SourceControl.ExternalDiffUtility = "";
+        config.Save();
+      }
+    }
+
+    [Fact]
     public void DoHistoryDiffsThroughTheExternalUtilityOnce()
     {
       User user = Bridge.User();
