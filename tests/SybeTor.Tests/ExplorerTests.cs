@@ -81,6 +81,15 @@ namespace SybeTor.Tests
       return Field<StatusBarPanel>(form, "sbStop").Style != StatusBarPanelStyle.Text;
     }
 
+    /// <summary>Fills the login dialog for a user of the stand-in and clicks OK.</summary>
+    static void LogIn(Form dialog, string user, string password)
+    {
+      Dialogs.Set(dialog, "tbUserName", user);
+      Dialogs.Set(dialog, "tbPassword", password);
+      Dialogs.Set(dialog, "tbServiceURL", Bridge.Url);
+      Dialogs.Click(dialog, "buttonOK");
+    }
+
     static string[] Start(params string[] args)
     {
       MainForm.Main(args);
@@ -122,13 +131,7 @@ namespace SybeTor.Tests
           Menu(f, "miLogin");
           return true;
         })
-        .On("LoginDialog", f =>
-        {
-          Dialogs.Set(f, "tbUserName", "alice");
-          Dialogs.Set(f, "tbPassword", "secret");
-          Dialogs.Set(f, "tbServiceURL", Bridge.Url);
-          Dialogs.Click(f, "buttonOK");
-        })
+        .On("LoginDialog", f => LogIn(f, "alice", "secret"))
         .On("MainForm", f =>
         {
           string relisted = Idle(f) ? Log(f).Substring(Log(f).LastIndexOf("login: Done")) : "";
@@ -156,13 +159,7 @@ namespace SybeTor.Tests
           Menu(f, "miLogin");
           return true;
         })
-        .On("LoginDialog", f =>
-        {
-          Dialogs.Set(f, "tbUserName", "bob");
-          Dialogs.Set(f, "tbPassword", "hunter2");
-          Dialogs.Set(f, "tbServiceURL", Bridge.Url);
-          Dialogs.Click(f, "buttonOK");
-        })
+        .On("LoginDialog", f => LogIn(f, "bob", "hunter2"))
         .On("MainForm", f =>
         {
           if (Tree(f).Nodes.Count == 0) return false;
@@ -497,13 +494,7 @@ namespace SybeTor.Tests
             Menu(f, "miLogin");
             return true;
           })
-          .On("LoginDialog", f =>
-          {
-            Dialogs.Set(f, "tbUserName", "alice");
-            Dialogs.Set(f, "tbPassword", "secret");
-            Dialogs.Set(f, "tbServiceURL", Bridge.Url);
-            Dialogs.Click(f, "buttonOK");
-          })
+          .On("LoginDialog", f => LogIn(f, "alice", "secret"))
           .On("MainForm", f =>
           {
             if (!Open(f, project) || !Rows(f).Contains("mine.txt||Unknown file") || !Idle(f)) return false;

@@ -26,6 +26,17 @@ namespace SybeTor.Tests
       return "/" + name;
     }
 
+    /// <summary>A new project's a.txt at version 2, checked in with the comment "second".</summary>
+    static Entry AddTwoVersions(CommandProcessor processor, User user)
+    {
+      string project = AddProject(processor, user, "a.txt");
+      Entry file = Entry.GetInstance(user.WorkingFolder, project + "/a.txt");
+      processor.CheckOut(file, CommandOptions.None, "").MoveNext();
+      File.WriteAllText(file.LocalPath, "a.txt v2\n");
+      processor.CheckIn(file, CommandOptions.None, "second").MoveNext();
+      return file;
+    }
+
     static void Wait(Func<bool> condition)
     {
       for (int i = 0; i < 100 && !condition(); i++) { Application.DoEvents(); Thread.Sleep(100); }
@@ -104,11 +115,7 @@ namespace SybeTor.Tests
     {
       User user = Bridge.User();
       CommandProcessor processor = Bridge.Login(user);
-      string project = AddProject(processor, user, "a.txt");
-      Entry file = Entry.GetInstance(user.WorkingFolder, project + "/a.txt");
-      processor.CheckOut(file, CommandOptions.None, "").MoveNext();
-      File.WriteAllText(file.LocalPath, "a.txt v2\n");
-      processor.CheckIn(file, CommandOptions.None, "second").MoveNext();
+      Entry file = AddTwoVersions(processor, user);
       string into = Bridge.Folder("got"), template = Bridge.Write(Bridge.Folder("template"), "report.html", "<h1>{title}</h1><foreach><p>{version} {comment}</p></foreach>");
       Config config = Config.Load();
       config.SourceControl.HistoryReportTemplate = template;
@@ -135,7 +142,7 @@ namespace SybeTor.Tests
         })
         .On("HistoryDialog", f =>
         {
-          if (!service.IsControlled(project + "/a.txt") || Dialogs.Get<Button>(f, "buttonPin").Text != "Unpin") return false;
+          if (!service.IsControlled(file.Path) || Dialogs.Get<Button>(f, "buttonPin").Text != "Unpin") return false;
           Dialogs.Click(f, "buttonGet");
           return true;
         })
@@ -162,11 +169,7 @@ namespace SybeTor.Tests
     {
       User user = Bridge.User();
       CommandProcessor processor = Bridge.Login(user);
-      string project = AddProject(processor, user, "a.txt");
-      Entry file = Entry.GetInstance(user.WorkingFolder, project + "/a.txt");
-      processor.CheckOut(file, CommandOptions.None, "").MoveNext();
-      File.WriteAllText(file.LocalPath, "a.txt v2\n");
-      processor.CheckIn(file, CommandOptions.None, "second").MoveNext();
+      Entry file = AddTwoVersions(processor, user);
       string opened = DiffTests.CatchOpenedPages();
       ServiceProvider service = (ServiceProvider)processor.Service;
       // The history diffs a version against the working copy in the configured working folder.
@@ -211,11 +214,7 @@ namespace SybeTor.Tests
     {
       User user = Bridge.User();
       CommandProcessor processor = Bridge.Login(user);
-      string project = AddProject(processor, user, "a.txt");
-      Entry file = Entry.GetInstance(user.WorkingFolder, project + "/a.txt");
-      processor.CheckOut(file, CommandOptions.None, "").MoveNext();
-      File.WriteAllText(file.LocalPath, "a.txt v2\n");
-      processor.CheckIn(file, CommandOptions.None, "second").MoveNext();
+      Entry file = AddTwoVersions(processor, user);
       Config config = Config.Load();
       config.LocalFiles.WorkingFolder = user.WorkingFolder;
       config.SourceControl.ExternalDiffUtility = Path.Combine(user.WorkingFolder, "none") + " %1 %2 %3";
