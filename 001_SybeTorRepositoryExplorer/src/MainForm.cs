@@ -3899,14 +3899,20 @@ namespace SybeTor.RepositoryExplorer
     private void MainForm_Load(object sender, System.EventArgs e)
     {
       // Set by Main from the command-line arguments. Logs in automatically once the form is
-      // loaded, through the same asynchronous path as the Login menu.
+      // loaded, through the same asynchronous path as the Login menu. Mono raises Load while it
+      // creates the form's handle, and until then InvokeRequired answers false on other threads,
+      // so the login is posted: started from the message loop, its pool thread hands its writes
+      // to the form to the UI thread.
       if (loginUser != null)
-      {
-        LoginCallback callback = new LoginCallback(Login);
-        AsyncCallback endLogin = new AsyncCallback(EndLogin);
+        BeginInvoke(new LoginCallback(StartLogin), new object[] {loginUser});
+    }
 
-        callback.BeginInvoke(loginUser, endLogin, callback);
-      }
+    private void StartLogin(IUser user)
+    {
+      LoginCallback callback = new LoginCallback(Login);
+      AsyncCallback endLogin = new AsyncCallback(EndLogin);
+
+      callback.BeginInvoke(user, endLogin, callback);
     }
     #endregion
   }
