@@ -2847,12 +2847,7 @@ namespace SybeTor.RepositoryExplorer
         user.Password = dialog.Password;
         user.Server = dialog.ServerviceURL;
 
-        LoginCallback callback = new LoginCallback(Login);
-        AsyncCallback endLogin = new AsyncCallback (EndLogin);
-
-        // Login runs on a thread-pool thread. The delegate itself is passed as the state so
-        // EndLogin can call EndInvoke on it.
-        callback.BeginInvoke(user, endLogin, callback);
+        StartLogin(user);
 
         return;
       }
@@ -3912,6 +3907,8 @@ namespace SybeTor.RepositoryExplorer
       LoginCallback callback = new LoginCallback(Login);
       AsyncCallback endLogin = new AsyncCallback(EndLogin);
 
+      // Login runs on a thread-pool thread. The delegate itself is passed as the state so
+      // EndLogin can call EndInvoke on it.
       callback.BeginInvoke(user, endLogin, callback);
     }
     #endregion
