@@ -87,7 +87,8 @@ namespace SybeTor.SCCClient
 					entry.Timestamp = DateTime.Now.ToFileTime();
 			}
 
-			entry.UpdateCheckoutState(false);
+			// A file kept checked out stays checked out by this user.
+			entry.UpdateCheckoutState(doCheckOut);
 
 			return true;
 		}

@@ -103,16 +103,18 @@ namespace SybeTor.SCCClient
 			if (disposed) throw new ObjectDisposedException("CommandQueue");
 			if (qCommand == null) throw new ArgumentNullException("qCommand", "Method Add requires a non null value of qCommand");
 
+			// The worker ends under the same lock once it finds the queue empty, so a command added
+			// here is either taken by it or starts a new worker.
 			lock (queue)
 			{
 				queue.Enqueue(qCommand);
-			}
 
-			if (!isActive)
-			{
-				isActive = true;
-				thread = new Thread(DoProcess);
-				thread.Start();
+				if (!isActive)
+				{
+					thread = new Thread(DoProcess);
+					isActive = true;
+					thread.Start();
+				}
 			}
 		}
 
@@ -205,6 +207,7 @@ namespace SybeTor.SCCClient
 					lock(queue)
 					{
 						if (queue.Count > 0) qCommand = queue.Dequeue() as QCommand;
+						else isActive = false;
 					}
 
 					int itemSize = qCommand != null ? qCommand.entries.Count : 0;
@@ -238,8 +241,13 @@ namespace SybeTor.SCCClient
 					{
 						// After an error the remaining commands are dropped, and the loop then
 						// ends on the empty queue. A web call hands on an abort wrapped in a
-						// WebException; Stop has cleared isActive then, and it is no error.
-						queue.Clear();
+						// WebException; Stop has cleared isActive and the queue then, and it is no
+						// error. Otherwise the queue is cleared under the lock that Add takes.
+						if (isActive)
+							lock (queue)
+							{
+								queue.Clear();
+							}
 
 						if (OnError != null && isActive) OnError(this, new CommandQueueEventArgs(qCommand, e));
 					}
@@ -253,8 +261,9 @@ namespace SybeTor.SCCClient
 			{}
 			finally
 			{
-				// Resets on every exit, including abort, so the next Add can start a thread.
-				isActive = false;
+				// Resets on every exit, including abort, so the next Add can start a thread; a
+				// worker that Add has already replaced leaves the new one running.
+				if (thread == Thread.CurrentThread) isActive = false;
 			}
 		}
 

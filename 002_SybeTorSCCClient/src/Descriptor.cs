@@ -36,17 +36,21 @@ namespace SybeTor.SCCClient
     /// </returns>
     public static Descriptor GetInstance(DirectoryInfo dir)
     {
-      // The cache is read without the lock that guards Add and Remove.
-      Descriptor result = (Descriptor)InternalCache[dir.FullName];
-
-      if(result == null)
+      // The cache is read under the lock that guards Add and Remove, so two threads never build
+      // the same folder's descriptor.
+      lock(InternalCache)
       {
-        // The constructor adds itself to the cache only when the directory exists. Descriptors for
-        // missing folders are rebuilt on every call.
-        result = new Descriptor(dir);
-      }
+        Descriptor result = (Descriptor)InternalCache[dir.FullName];
+
+        if(result == null)
+        {
+          // The constructor adds itself to the cache only when the directory exists. Descriptors
+          // for missing folders are rebuilt on every call.
+          result = new Descriptor(dir);
+        }
       
-      return result;
+        return result;
+      }
     }
     
     /// <summary>
@@ -97,8 +101,8 @@ namespace SybeTor.SCCClient
 
         lock(InternalCache)
         {
-          // If another thread cached the same directory first, Hashtable.Add throws
-          // ArgumentException.
+          // GetInstance holds this lock from its lookup on, so no other thread has cached the same
+          // directory.
           InternalCache.Add(dir.FullName, this);
         }
       }
@@ -142,8 +146,9 @@ namespace SybeTor.SCCClient
         
         using(StreamReader reader = new StreamReader(localPath))
         {
-          // An empty file makes ReadLine return null, and Split then throws.
-          fields = reader.ReadLine().Split(new char[] {';'});
+          // An empty file holds no mapping, like a missing one.
+          string line = reader.ReadLine();
+          fields = (line == null ? "" : line).Split(new char[] {';'});
         }
         
         repositoryPath = fields[0];
@@ -195,7 +200,10 @@ namespace SybeTor.SCCClient
         string parentRoot = parent.RepositoryPath;
         
         // The folder name is appended to the nearest ancestor's mapping. For example, parent "/a"
-        // with folder "b" gives "/a/b", and root "/" gives "/b".
+        // with folder "b" gives "/a/b", and root "/" gives "/b". Without a mapping above it the
+        // folder has none either.
+        if(parentRoot.Length == 0)
+          return "";
         if(parentRoot == "/")
           return "/" + folder.Name;
         else

@@ -315,8 +315,8 @@ namespace SybeTor.SCCClient
             DirectoryInfo info = new DirectoryInfo(value);
             
             name = info.Name;
-            // For a drive root Parent is null, and this throws.
-            parent = info.Parent.FullName;
+            // A drive root has no parent; its name is the whole path.
+            parent = info.Parent == null ? "" : info.Parent.FullName;
           }
         }
       }
@@ -885,6 +885,9 @@ namespace SybeTor.SCCClient
       StringBuilder result = new StringBuilder();
 
       if((path[0] == '/') || (path[0] == '\\'))
+        result.Append(System.IO.Path.DirectorySeparatorChar);
+      // A network path keeps both of its leading separators.
+      if(path.StartsWith("\\\\"))
         result.Append(System.IO.Path.DirectorySeparatorChar);
       
       foreach(string part in parts)

@@ -182,7 +182,7 @@ namespace SybeTor.Tests
       Assert.True(checkedOut.IsCheckedBy("alice"));
 
       File.WriteAllText(a, "a.txt v2\n");
-      All(processor.CheckIn(Entry.GetInstance(user.WorkingFolder, project + "/a.txt"), CommandOptions.KeepCheckedOut, "second"));
+      Assert.True(All(processor.CheckIn(Entry.GetInstance(user.WorkingFolder, project + "/a.txt"), CommandOptions.KeepCheckedOut, "second")).Single().IsCheckedBy("alice"));
       Entry listed = (Entry)new SybeTor.SCCClient.List(Service(processor)).Execute(Entry.GetInstance(user.WorkingFolder, project + "/a.txt"), CommandOptions.None)[0];
       Assert.Equal("2", listed.Version);
       Assert.Equal("second", listed.Comment);
@@ -314,6 +314,19 @@ namespace SybeTor.Tests
       Assert.False(unpinned.IsPinned);
       All(processor.Get(Entry.GetInstance(user.WorkingFolder, project + "/a.txt"), CommandOptions.None));
       Assert.Equal("a.txt v2\n", File.ReadAllText(file.LocalPath));
+    }
+
+    [Fact]
+    public void DescriptorsOfUnmappedEmptyAndRootFoldersAndNetworkPaths()
+    {
+      User user = Bridge.User();
+      string sub = Path.Combine(user.WorkingFolder, "p", "q");
+      Bridge.Write(sub, Descriptor.FILE_NAME, "");
+
+      Assert.Equal("/p/q", Descriptor.GetInstance(sub).RepositoryPath);
+      Assert.Equal("", Descriptor.GetInstance(Bridge.Folder("unmapped")).RepositoryPath);
+      Assert.Equal("/", Entry.GetInstance("/", "/").LocalPath);
+      Assert.Equal("//server/share/wf", Entry.NormailzePath(@"\\server\share\wf"));
     }
 
     [Fact]
