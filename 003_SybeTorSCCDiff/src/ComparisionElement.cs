@@ -31,8 +31,8 @@ namespace SybeTor.SCCDiff
 
 				int progressStep = 0;
 				// Counts fill steps plus at most baseLength + compLength walk steps, so the
-				// reported step may stay under the total.
-				int	progressMax = compLength * (baseLength + 1);
+				// reported step stays within the total.
+				int	progressMax = compLength * baseLength + baseLength + compLength;
 
 				// Two rolling rows of LCS lengths: k1 holds row i + 1, k0 the row being built.
 				// Size compLength + 2 lets j + 1 stay in range.
@@ -168,6 +168,10 @@ namespace SybeTor.SCCDiff
 				// compare the end of the two files
 				bool onlyBaseExists = baseLength > i1;
 				bool onlyCompExists = compLength > j1;
+
+				// Lines left after the last matched pair make the files differ too.
+				if (onlyBaseExists || onlyCompExists)
+					bRetVal = false;
 
 				if (onlyBaseExists && !onlyCompExists)
 				{

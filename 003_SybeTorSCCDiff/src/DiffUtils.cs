@@ -71,10 +71,12 @@ namespace SybeTor.SCCDiff
 
 			ProcessDelegate readComplete = new ProcessDelegate(Execute);
 			// The viewer runs on a pool thread so the caller returns while the browser is open;
-			// pages are deleted when it exits.
-			readComplete.BeginInvoke(info, tempFile, null, null);
+			// pages are deleted when it exits. One that fails or ends within the wait is ended
+			// here, so its error reaches the caller.
+			IAsyncResult viewing = readComplete.BeginInvoke(info, tempFile, null, null);
 				
-			Thread.Sleep(500);
+			if (viewing.AsyncWaitHandle.WaitOne(500, false))
+				readComplete.EndInvoke(viewing);
 
 			return diffOk;
 		}
@@ -82,8 +84,10 @@ namespace SybeTor.SCCDiff
 		private void Execute(ProcessStartInfo info, string[] files)
 		{
 			// With a shell-opened file Process.Start may return null when an existing browser
-			// process handles the page.
+			// process handles the page; the pages are then left to it.
 			Process process = Process.Start(info);
+			if (process == null)
+				return;
 			process.WaitForExit();
 			process.Close();
 			File.Delete(files[0]);

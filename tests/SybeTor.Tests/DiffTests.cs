@@ -61,5 +61,19 @@ namespace SybeTor.Tests
       Assert.Equal(DiffState.Changed, compare.ComparedFile[1].State);
       Assert.True(compare.Compare(Bridge.Write(folder, "3.txt", "same\n"), Bridge.Write(folder, "4.txt", "s a m e\n")));
     }
+
+    [Fact]
+    public void ExtraTrailingLinesDifferAndProgressStaysWithinItsTotal()
+    {
+      string folder = Bridge.Folder("compare");
+      ComparisionElement compare = new ComparisionElement();
+      int over = 0;
+      compare.Progress += (step, total) => { if (step > total) over++; };
+
+      Assert.False(compare.Compare(Bridge.Write(folder, "1.txt", "a\nb\n"), Bridge.Write(folder, "2.txt", "a\nb\nc\n")));
+      Assert.Equal(DiffState.Added, compare.ComparedFile[3].State);
+      Assert.False(compare.Compare(Bridge.Write(folder, "3.txt", "1\n2\n3\n4\n5\n6\n"), Bridge.Write(folder, "4.txt", "x\n")));
+      Assert.Equal(0, over);
+    }
 }
 }
