@@ -1391,25 +1391,27 @@ namespace SybeTor.RepositoryExplorer
 
         // At least three arguments are needed to pre-fill a login. The order is server, user,
         // password, then an optional database (4th) and working folder (5th). The working folder
-        // needs all five arguments present.
+        // needs all five arguments present. An empty password is taken from SYBETOR_PASSWORD, in
+        // which SccGUI.RunExplorer hands it on.
         if ( (null != args) && (2 < args.Length) )
         {
           form.loginUser = new User();
           form.loginUser.Server = args[0];
           form.loginUser.Name = args[1];
-          form.loginUser.Password = args[2];
+          form.loginUser.Password = args[2].Length > 0 ? args[2] : "" + Environment.GetEnvironmentVariable("SYBETOR_PASSWORD");
           if (4 < args.Length)
             form.loginUser.WorkingFolder = args[4];
           if (3 < args.Length)
             form.loginUser.Database = args[3];
         }
 
-        // Any exception escaping the form, including a failed startup, is swallowed, and the
-        // process simply exits.
+        // Any exception escaping the form, including a failed startup, is shown before the
+        // process exits.
         Application.Run(form);
       }
-      catch(Exception)
+      catch(Exception e)
       {
+        MessageBox.Show(e.Message, "Repository Explorer");
       }
     }
     #region debug
@@ -1671,8 +1673,8 @@ namespace SybeTor.RepositoryExplorer
         return;
       }
 
-      // Login and Logout call this from a thread-pool thread, so log writes are serialised on the
-      // text box object.
+      // Login and Logout call this from a thread-pool thread; their log writes are posted above, and
+      // serialised on the text box object.
       lock (rtbMessageBox)
       {
         rtbMessageBox.AppendText(message);
@@ -2152,7 +2154,7 @@ namespace SybeTor.RepositoryExplorer
 
           // trim items, create missing ones:
 
-          for(int i = CurrentFolderList.Items.Count - entryQueue.Count; 0 <= i; i--)
+          for(int i = CurrentFolderList.Items.Count - entryQueue.Count; 0 < i; i--)
             CurrentFolderList.Items.RemoveAt(CurrentFolderList.Items.Count - 1);
 
           // c is taken before any row is added. Rows below c are reused and rows from c on are
@@ -2178,8 +2180,11 @@ namespace SybeTor.RepositoryExplorer
           // items.
           CurrentFolderList.SelectedItems.Clear();
         }
-        catch(Exception)
-        {}
+        catch(Exception e)
+        {
+          // The list may be left part-way, so the failure is logged.
+          rtbMessageBox.AppendText(String.Format("[{0}] list: {1}\n", DateTime.Now.ToString("G"), e.Message));
+        }
       }
       finally
       {
@@ -3048,6 +3053,14 @@ namespace SybeTor.RepositoryExplorer
     /// </summary>
     private void listTimer_Tick(object sender, System.EventArgs e)
     {
+      // UpdateList calls this from the command queue's worker too; the timer and the tree are used
+      // on the UI thread.
+      if (InvokeRequired)
+      {
+        BeginInvoke(new EventHandler(listTimer_Tick), new object[] {sender, e});
+        return;
+      }
+
       listTimer.Stop();
 
       Entry folder;
@@ -3453,7 +3466,7 @@ namespace SybeTor.RepositoryExplorer
 
       // Create new folder in repository:
 
-      string path = System.IO.Path.Combine(parent.Path, dialog.ProjectName);
+      string path = parent.Path.TrimEnd('/') + "/" + dialog.ProjectName;
 
       Entry entry = Entry.GetInstance(config.LocalFiles.WorkingFolder, path, false);
 

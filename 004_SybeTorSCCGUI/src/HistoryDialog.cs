@@ -611,6 +611,10 @@ public partial class HistoryDialog : System.Windows.Forms.Form
     // run app, to show the pinned file from temp directory.
     Process viewer = Process.Start(info);
 
+    // A program already running that takes the file gives no process to wait for; the files are
+    // then left to it.
+    if (viewer == null) return;
+
     // wait till the end of viewing.
     viewer.WaitForExit();
 
@@ -627,7 +631,16 @@ public partial class HistoryDialog : System.Windows.Forms.Form
   {
     ViewFileCallback callback = (ViewFileCallback)ar.AsyncState;
   
-    callback.EndInvoke(ar);
+    // A failure is shown on the dialog's own thread; an exception left on this pool thread would
+    // end the program.
+    try
+    {
+      callback.EndInvoke(ar);
+    }
+    catch (Exception ex)
+    {
+      BeginInvoke(new MessageCallback(System.Windows.Forms.MessageBox.Show), new object[] {ex.Message});
+    }
   }
   private void ShowFileProperties(IAsyncResult ar)
   {
@@ -764,7 +777,16 @@ public partial class HistoryDialog : System.Windows.Forms.Form
   {
     SCCClient.ProcessEntryCallback callback = (SCCClient.ProcessEntryCallback)ar.AsyncState;
 
-    callback.EndInvoke(ar);
+    // A failure is shown on the dialog's own thread; an exception left on this pool thread would
+    // end the program.
+    try
+    {
+      callback.EndInvoke(ar);
+    }
+    catch (Exception ex)
+    {
+      BeginInvoke(new MessageCallback(System.Windows.Forms.MessageBox.Show), new object[] {ex.Message});
+    }
   }
   private delegate void DiffFilesCallback(SCCClient.Entry entry1, SCCClient.Entry entry2);
   private delegate System.Windows.Forms.DialogResult MessageCallback(string text);
@@ -896,7 +918,16 @@ public partial class HistoryDialog : System.Windows.Forms.Form
   {
     DiffFilesCallback callback = (DiffFilesCallback)ar.AsyncState;
 
-    callback.EndInvoke(ar);
+    // A failure is shown on the dialog's own thread; an exception left on this pool thread would
+    // end the program.
+    try
+    {
+      callback.EndInvoke(ar);
+    }
+    catch (Exception ex)
+    {
+      BeginInvoke(new MessageCallback(System.Windows.Forms.MessageBox.Show), new object[] {ex.Message});
+    }
   }
   private class State
     {
@@ -910,6 +941,13 @@ public partial class HistoryDialog : System.Windows.Forms.Form
   private delegate void CommandCallback(SCCClient.Entry entry);
   private void EndPinUnpin(IAsyncResult ar)
   {
+    // The item and button are written on the dialog's own thread.
+    if (InvokeRequired)
+    {
+      BeginInvoke(new AsyncCallback(EndPinUnpin), new object[] {ar});
+      return;
+    }
+
     State state = (State)ar.AsyncState;
 
     // The icon and Pin/Unpin label are updated only when the command reports success.

@@ -64,7 +64,8 @@ namespace SybeTor.SCCGUI
       CommandExecuteCallback execute = new CommandExecuteCallback(list.Execute);
 
       // The delegate is passed as the async state so GetResults can call EndInvoke on the same
-      // instance.
+      // instance. GetResults is posted to this window, so it must exist before the list runs.
+      CreateHandle();
       execute.BeginInvoke(entry, CommandOptions.Quiet, 
         new object[] 
         {
@@ -81,9 +82,26 @@ namespace SybeTor.SCCGUI
 
     private void GetResults(IAsyncResult ar)
     {
-      // Runs on a thread-pool thread, not the UI thread, and EndInvoke rethrows any exception from
-      // the list command here.
-      ArrayList files = ((CommandExecuteCallback)ar.AsyncState).EndInvoke(ar);
+      // Called on a thread-pool thread, and posted from there to the UI thread that owns the
+      // labels. EndInvoke rethrows any exception from the list command here; it is shown in place
+      // of the counts.
+      if( InvokeRequired )
+      {
+        BeginInvoke(new AsyncCallback(GetResults), new object[] {ar});
+        return;
+      }
+
+      ArrayList files;
+
+      try
+      {
+        files = ((CommandExecuteCallback)ar.AsyncState).EndInvoke(ar);
+      }
+      catch( Exception e )
+      {
+        lblFilesInfo.Text = e.Message;
+        return;
+      }
                 
       Entry entry = (Entry)files[0];
 

@@ -117,12 +117,15 @@ namespace SybeTor.SCCGUI
 
         string file = (string)key.GetValue("SCCExplorer", "");
 
+        key.Close();
+
         if( file.Length == 0 )
           return false;
 
         ProcessStartInfo startInfo = new ProcessStartInfo(file);
 
-        // With no service the explorer starts without connection arguments.
+        // With no service the explorer starts without connection arguments. The password goes in
+        // its environment, not on its command line, where other processes could read it.
         if( service != null )
         {
           IUser user = service.Client;
@@ -131,9 +134,11 @@ namespace SybeTor.SCCGUI
             "{0} {1} {2} {3} {4}",
             QuoteArgument(user.Server),
             QuoteArgument(user.Name),
-            QuoteArgument(user.Password),
+            QuoteArgument(""),
             QuoteArgument(user.Database),
             QuoteArgument(user.WorkingFolder));
+          startInfo.UseShellExecute = false;
+          startInfo.EnvironmentVariables["SYBETOR_PASSWORD"] = user.Password;
         }
 
         Process.Start(startInfo);

@@ -735,9 +735,8 @@ namespace SybeTor.SCCGUI {
         entry.Path = "/";
       }
 
-      // Path.Combine may join with "\", so the created path can differ from the "/"-split paths in
-      // the tree.
-      string path = System.IO.Path.Combine(entry.Path, tbProjectName.Text);
+      // Repository paths are joined with "/", as the tree splits them.
+      string path = entry.Path.TrimEnd('/') + "/" + tbProjectName.Text;
 
       // A new entry, so the selected project's own entry, and the local folder it maps, stay as
       // they are.

@@ -271,6 +271,7 @@ namespace SybeTor.Tests
       string folder = Bridge.Folder("change"), local = Path.Combine(folder, project.Substring(1));
       Bridge.Write(local, "new.txt", "new\n");
       ServiceProvider service = (ServiceProvider)Bridge.Login(alice).Service;
+      string log = null;
 
       using (new Dialogs()
         .On("MainForm", f =>
@@ -324,14 +325,17 @@ namespace SybeTor.Tests
           Dialogs.Get<CheckBox>(f, "cbDeleteLocally").Checked = true;
           Dialogs.Click(f, "buttonOK");
         })
+        .On("MainForm", f => !Rows(f).Any(r => r.StartsWith("b.txt|")) && Idle(f) && Open(f, project + "/fresh"))
         .On("MainForm", f =>
         {
-          if (Rows(f).Any(r => r.StartsWith("b.txt|")) || !Idle(f)) return false;
+          if (Rows(f).Length != 0 || !Idle(f)) return false;
+          log = Log(f);
           f.Close();
           return true;
         }))
         Start(Bridge.Url, "alice", "secret", "", folder);
 
+      Assert.DoesNotContain("] list: ", log);
       Assert.True(service.IsControlled(project + "/new.txt"));
       Assert.True(service.IsControlled(project + "/fresh"));
       Assert.True(service.IsControlled(project + "/a.txt"));

@@ -326,7 +326,9 @@ namespace SybeTor.Tests
         if (listed.Current.Path == project) folder = (Entry)listed.Current;
         if (listed.Current.Path == project + "/a.txt") file = (Entry)listed.Current;
       }
-      string version = null, content = null;
+      Entry missing = Entry.GetInstance(user.WorkingFolder, project + "/missing", false);
+      missing.IsFile = false;
+      string version = null, content = null, failed = null;
       using (new Dialogs()
         .On("FilePropertiesDialog", f => { version = Dialogs.Get<System.Windows.Forms.Label>(f, "lblVersion").Text; Dialogs.Click(f, "buttonOK"); })
         .On("ProjectPropertiesDialog", f =>
@@ -336,13 +338,22 @@ namespace SybeTor.Tests
           Dialogs.Get<CheckBox>(f, "cbCloakedProject").Checked = true;
           Dialogs.Click(f, "button1");
           return true;
+        })
+        .On("ProjectPropertiesDialog", f =>
+        {
+          failed = Dialogs.Get<System.Windows.Forms.Label>(f, "lblFilesInfo").Text;
+          if (failed.Contains("Collecting")) return false;
+          Dialogs.Click(f, "button2");
+          return true;
         }))
       {
         new SccGUI().DoProperties(processor.Service, file);
         new SccGUI().DoProperties(processor.Service, folder);
+        new SccGUI().DoProperties(processor.Service, missing);
       }
       Assert.StartsWith("Version: 1  Date: ", version);
       Assert.Equal("1 subprojects; 13 bytes in 2 files", content);
+      Assert.Contains("is not an existing file or project", failed);
       Assert.True(Entry.GetInstance(user.WorkingFolder, project).IsCloaked);
     }
 
@@ -355,14 +366,14 @@ namespace SybeTor.Tests
       Assert.False(new SccGUI().RunExplorer(processor.Service));
 
       string folder = Bridge.Folder("explorer"), script = Path.Combine(folder, "explorer.sh"), log = Path.Combine(folder, "args");
-      File.WriteAllText(script, "#!/bin/sh\nprintf '%s|' \"$@\" > " + log + "\n");
+      File.WriteAllText(script, "#!/bin/sh\nprintf '%s|' \"$@\" \"$SYBETOR_PASSWORD\" > " + log + "\n");
       System.Diagnostics.Process.Start("chmod", "+x " + script).WaitForExit();
       Registry.LocalMachine.CreateSubKey("SOFTWARE\\Sybetor\\SCCBridge").SetValue("SCCExplorer", script);
       try
       {
         Assert.True(new SccGUI().RunExplorer(processor.Service));
         Wait(() => File.Exists(log) && File.ReadAllText(log).Length > 0);
-        Assert.Equal(Bridge.Url + "|alice|secret||" + user.WorkingFolder + "|", File.ReadAllText(log));
+        Assert.Equal(Bridge.Url + "|alice|||" + user.WorkingFolder + "|secret|", File.ReadAllText(log));
       }
       finally
       {
