@@ -84,8 +84,20 @@ namespace SybeTor.SCCDiff
 		private void Execute(ProcessStartInfo info, string[] files)
 		{
 			// With a shell-opened file Process.Start may return null when an existing browser
-			// process handles the page; the pages are then left to it.
-			Process process = Process.Start(info);
+			// process handles the page; the pages are then left to it. Pages that no viewer shows
+			// are deleted before the error goes on.
+			Process process;
+			try
+			{
+				process = Process.Start(info);
+			}
+			catch
+			{
+				File.Delete(files[0]);
+				File.Delete(files[1]);
+				File.Delete(files[2]);
+				throw;
+			}
 			if (process == null)
 				return;
 			process.WaitForExit();
