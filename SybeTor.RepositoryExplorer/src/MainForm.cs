@@ -2836,21 +2836,21 @@ namespace SybeTor.RepositoryExplorer
       LoginDialog dialog = new LoginDialog();
 
       dialog.UserName = config.Connection.DefaultUser;
-      dialog.ServerviceURL = config.Connection.DefaultServiceURL;
+      dialog.ServiceURL = config.Connection.DefaultServiceURL;
 
       if (DialogResult.OK == dialog.ShowDialog())
       {
         // Start login operation:
 
         config.Connection.DefaultUser = dialog.UserName;
-        config.Connection.DefaultServiceURL = dialog.ServerviceURL;
+        config.Connection.DefaultServiceURL = dialog.ServiceURL;
         config.Save();
 
         IUser user = new User();
 
         user.Name = dialog.UserName;
         user.Password = dialog.Password;
-        user.Server = dialog.ServerviceURL;
+        user.Server = dialog.ServiceURL;
 
         StartLogin(user);
 
@@ -3077,7 +3077,7 @@ namespace SybeTor.RepositoryExplorer
         // known children, entries is null and a list is fetched.
         for(int i = 0; i < link.Count; i++)
         {
-          string path = Descriptor.NormailzePath(folder.Path + "/" + link[i]);
+          string path = Descriptor.NormalizePath(folder.Path + "/" + link[i]);
 
           Entry entry = entryCache[path];
 

@@ -60,14 +60,14 @@ namespace SybeTor.SCCClient
 					try
 					{
 						// FileMode.Create truncates any existing local file.
-						Stream localStram = new FileStream(entry.LocalPath, FileMode.Create);
+						Stream localStream = new FileStream(entry.LocalPath, FileMode.Create);
 						try
 						{
-							StreamHelper.DoCopy(fromVSS, localStram);
+							StreamHelper.DoCopy(fromVSS, localStream);
 						}
 						finally
 						{
-							if (localStram != null) localStram.Close();
+							if (localStream != null) localStream.Close();
 						}
 					}
 					finally

@@ -215,7 +215,7 @@ namespace SybeTor.SCCClient
         // is still rewritten to disk.
         if(repositoryPath != value)
         {
-          repositoryPath =  NormailzePath(value);
+          repositoryPath =  NormalizePath(value);
           Serialize();
         }
       }
@@ -282,7 +282,7 @@ namespace SybeTor.SCCClient
     /// "/a/b". A leading "\"$" prefix is stripped up to the closing quote, so "\"$/x/y\"" becomes
     /// "/x/y".
     /// </summary>
-    public static string NormailzePath(string path)
+    public static string NormalizePath(string path)
     {
       if((path == null) || (path.Length == 0))
         return "";

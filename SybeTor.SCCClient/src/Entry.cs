@@ -140,7 +140,7 @@ namespace SybeTor.SCCClient
       {
         // Plain concatenation, so the working folder and repository path are simply joined and
         // then normalised to local separators. For example "C:\\w" + "/p/f" becomes "C:\\w\\p\\f".
-        string localPath = NormailzePath(WorkingFolder + Path);
+        string localPath = NormalizePath(WorkingFolder + Path);
         
         if(File.Exists(localPath))
           result = new FileInfo(localPath);
@@ -155,7 +155,7 @@ namespace SybeTor.SCCClient
       
       // The repository path is set after construction because the implicit conversion fills in a
       // descriptor-derived path first.
-      result.repository = Descriptor.NormailzePath(Path);
+      result.repository = Descriptor.NormalizePath(Path);
 
       if(result.Exists)
         return result;
@@ -188,7 +188,7 @@ namespace SybeTor.SCCClient
       }
       else
       {
-        string localPath = NormailzePath(WorkingFolder + Path);
+        string localPath = NormalizePath(WorkingFolder + Path);
         
         // The caller decides whether this is a file or a folder; it is not probed on disk as in
         // the overload above.
@@ -198,7 +198,7 @@ namespace SybeTor.SCCClient
           result = new DirectoryInfo(localPath);
       }
       
-      result.repository = Descriptor.NormailzePath(Path);
+      result.repository = Descriptor.NormalizePath(Path);
 
       if(result.Exists)
         return result;
@@ -228,7 +228,7 @@ namespace SybeTor.SCCClient
       
       // Builds the candidate file path from this folder's mapping and the entry name, then
       // normalises it before comparing.
-      string filePath = Descriptor.NormailzePath(dirPath + "/" + entry.name);
+      string filePath = Descriptor.NormalizePath(dirPath + "/" + entry.name);
       // Entry points to a file
       if(filePath == entry.repository)
       {
@@ -333,7 +333,7 @@ namespace SybeTor.SCCClient
       }
       set
       {
-        repository = Descriptor.NormailzePath(value);
+        repository = Descriptor.NormalizePath(value);
       }
     }
     
@@ -865,7 +865,7 @@ namespace SybeTor.SCCClient
     /// <summary>
     /// Converts / or \ into \.
     /// </summary>
-    public static string NormailzePath(string path)
+    public static string NormalizePath(string path)
     {
       // Converts to the platform separator and keeps a leading separator, so an absolute path
       // stays absolute. For example "C:/a//b" becomes "C:\\a\\b" on Windows and "/a//b" becomes

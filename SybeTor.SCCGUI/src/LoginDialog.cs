@@ -182,7 +182,7 @@ namespace SybeTor.SCCGUI
       }
     }
 
-    public string ServerviceURL
+    public string ServiceURL
     {
       get
       {

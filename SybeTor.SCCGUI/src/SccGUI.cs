@@ -20,13 +20,13 @@ namespace SybeTor.SCCGUI
       LoginDialog dlg = new LoginDialog();
 
       dlg.UserName = user.Name;
-      dlg.ServerviceURL = user.Server;
+      dlg.ServiceURL = user.Server;
 
       if( System.Windows.Forms.DialogResult.OK == dlg.ShowDialog() )
       {
         user.Name = dlg.UserName;
         user.Password = dlg.Password;
-        user.Server = dlg.ServerviceURL;
+        user.Server = dlg.ServiceURL;
         // Login details are saved as the new defaults only when the dialog is confirmed; the
         // password is not written to the config.
         Config config = Config.Load();

@@ -326,7 +326,7 @@ namespace SybeTor.Tests
       Assert.Equal("/p/q", Descriptor.GetInstance(sub).RepositoryPath);
       Assert.Equal("", Descriptor.GetInstance(Bridge.Folder("unmapped")).RepositoryPath);
       Assert.Equal("/", Entry.GetInstance("/", "/").LocalPath);
-      Assert.Equal("//server/share/wf", Entry.NormailzePath(@"\\server\share\wf"));
+      Assert.Equal("//server/share/wf", Entry.NormalizePath(@"\\server\share\wf"));
     }
 
     [Fact]
