@@ -1435,7 +1435,8 @@ namespace SybeTor.RepositoryExplorer
       QCommand command = e.CurrentCommand;
 
       // A list command carries exactly one entry, the folder being listed. Auto-refresh is paused
-      // so a timer tick cannot queue a second list while this one runs. It is restarted at 1504.
+      // so a timer tick cannot queue a second list while this one runs. CommandFinishHandler
+      // restarts it.
       if (cmdList.Name == command.Command.Name)
       {
         // Posted: the timer belongs to the UI thread, and this handler runs on the queue's worker.
@@ -1697,11 +1698,10 @@ namespace SybeTor.RepositoryExplorer
       sbStop.Style = StatusBarPanelStyle.OwnerDraw;
       Progress.Value = 0;
 
-      // Ticks are 100 ns units, so dividing by 10,000,000 gives whole seconds. Integer division
-      // truncates: 25,000,000 ticks shows as "Done (2 sec.)".
+      // Integer division gives whole seconds, truncated: 25,000,000 ticks shows as "Done (2 sec.)".
       if ((null == result) || (result.Length == 0))
         result = String.Format(
-          "Done ({0} sec.)", (DateTime.Now.Ticks - startTime) / 10000000
+          "Done ({0} sec.)", (DateTime.Now.Ticks - startTime) / TimeSpan.TicksPerSecond
           );
 
       string doneMessage = ": in progress...";
@@ -1986,11 +1986,11 @@ namespace SybeTor.RepositoryExplorer
       {
         if (entry.IsDeleted)
         {
-          // Deleted-file icons are offsets from the base icon picked at 1879. A binary file has
+          // Deleted-file icons are offsets from the base icon picked above. A binary file has
           // base IMG_FILE = 0, so 0 + 3 gives IMG_FILE_DELETED = 3. A text file has base
-          // IMG_TEXT_FILE = 9, so it gets 12. The +2, +1 and +4 offsets below rely on the same
-          // icon layout in smallIcons.
-          imageIndex = entry.IsFile ? imageIndex + 3/*IMG_FILE_DELETED*/ : IMG_FOLDER_DELETED;
+          // IMG_TEXT_FILE = 9, so it gets 12. The checked, changed and missing offsets below rely
+          // on the same icon layout in smallIcons.
+          imageIndex = entry.IsFile ? imageIndex + IMG_FILE_DELETED : IMG_FOLDER_DELETED;
           status.Text = "Deleted";
         }
         else if (entry.IsCheckedout)
@@ -1998,7 +1998,7 @@ namespace SybeTor.RepositoryExplorer
           // Checked-out offset: a binary file goes 0 → 2 (IMG_FILE_CHECKED) and a text file goes 9
           // → 11. This is applied to the base index, so it assumes no other offset was added
           // first.
-          imageIndex += 2;/*IMG_FILE_CHECKED*/
+          imageIndex += IMG_FILE_CHECKED;
               
           status.Text = "Checked by " + String.Join(", ", entry.CheckedBy);
         }
@@ -2013,7 +2013,7 @@ namespace SybeTor.RepositoryExplorer
           if (0 == status.Text.Length)
           {
             if (entry.IsFile)
-              imageIndex = entry.Exists ? imageIndex + 1/*IMG_FILE_CHANGED*/ : imageIndex + 4/*IMG_FILE_MISSING*/;
+              imageIndex = entry.Exists ? imageIndex + IMG_FILE_CHANGED : imageIndex + IMG_FILE_MISSING;
             else
               imageIndex = IMG_FOLDER_MISSING;
 

@@ -79,8 +79,7 @@ namespace SybeTor.SCCClient
 
       if (entry.IsValid)
       {
-        // Bit 1 of the options is taken as the recursion flag.
-        bool recursive = (1 & (int)options) != 0;
+        bool recursive = (options & CommandOptions.Recursive) != 0;
         // The list is opened at the requested version, so each processed entry carries that
         // version into GetStream.
         int count = service.OpenList(entry.Path, version, recursive, this.ListFilter);

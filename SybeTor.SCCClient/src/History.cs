@@ -71,7 +71,7 @@ namespace SybeTor.SCCClient
             endVersion = (long)args[1];
         }
 
-        bool recursive = (1 & (int)options) != 0;
+        bool recursive = (options & CommandOptions.Recursive) != 0;
         int count = service.OpenHistory(entry.Path, recursive, version, endVersion);
 
         // Passes null as the root, unlike List and GetVersion, so history entries keep the paths

@@ -64,7 +64,7 @@ namespace SybeTor.SCCClient
         if ((args != null) && (args.Length > 0))
           filter = (localhost.FilterOptions)args[0];
 
-        bool recursive = (1 & (int)options) != 0;
+        bool recursive = (options & CommandOptions.Recursive) != 0;
         int count = service.OpenList(entry.Path, null, recursive, filter);
 
         Iterate(entry, count, list, options);

@@ -207,8 +207,7 @@ namespace SybeTor.SCCClient
     Entry entry, CommandOptions options, params object[] args);
 
   /// <summary>
-  /// Options of a command; Recursive and DelLocalCopies keep their bits, since code tests them by
-  /// number.
+  /// Options of a command.
   /// </summary>
   [Flags]
   [ComVisible(false)]

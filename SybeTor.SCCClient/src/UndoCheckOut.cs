@@ -65,9 +65,9 @@ namespace SybeTor.SCCClient
       
       long ticks;
       FileAttributes attributes = FileAttributes.Normal;
-      // Bit 8 of the options means the server copy is not downloaded. The local file is deleted
-      // instead, after the undo.
-      bool SkipCopy = ((int)options & 8) != 0;
+      // DelLocalCopies means the server copy is not downloaded. The local file is deleted instead,
+      // after the undo.
+      bool SkipCopy = (options & CommandOptions.DelLocalCopies) != 0;
       
       // A synchronized file already matches the server, so the silent undo only returns the
       // timestamp.

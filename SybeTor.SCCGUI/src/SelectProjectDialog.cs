@@ -168,7 +168,7 @@ namespace SybeTor.SCCGUI {
       }
 
       string msg = String.Format("Done ({0} sec.), {1} items have found",
-                                 (DateTime.Now.Ticks - startTime) / 10000000,
+                                 (DateTime.Now.Ticks - startTime) / TimeSpan.TicksPerSecond,
                                  e.Entries.Count);
       EndProgress(msg);
 
