@@ -2142,7 +2142,7 @@ namespace SybeTor.RepositoryExplorer
                 continue;
               }
 
-              entry = (Entry)fileSystemInfo;
+              entry = fileSystemInfo;
               entry.SetPathRelativeTo(folder);
 
               // Local items are added only if Entry considers them valid after their path is set

@@ -106,7 +106,7 @@ namespace SybeTor.SCCClient
 
 			foreach (FileSystemInfo file in files)
 			{
-				result.AddRange(Execute((Entry) file, options, args));
+				result.AddRange(Execute(file, options, args));
 			}
 
 			return result;

@@ -245,7 +245,7 @@ public class CommandProcessor: ICommandProcessor
         if (entry.IsFile && entry.Name.EndsWith("proj"))
         {
           // Refresh cache. Read parent folder recursively.
-          item = (Entry)new DirectoryInfo(entry.Parent);
+          item = new DirectoryInfo(entry.Parent);
           // Strips the file name and its separator from the path, so "$/a/b.csproj" becomes "$/a"
           // for the parent listing.
           item.Path = entry.Path.Substring(0, entry.Path.Length - entry.Name.Length - 1);
